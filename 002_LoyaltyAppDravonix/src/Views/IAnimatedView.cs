@@ -1,0 +1,7 @@
+namespace LoyaltyApp.Dravonix.Views
+{
+    public interface IAnimatedView
+    {
+        void StartAnimation();
+    }
+}
