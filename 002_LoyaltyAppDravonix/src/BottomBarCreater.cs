@@ -8,6 +8,14 @@ namespace LoyaltyApp.Dravonix
 {
     public class BottomBarCreater
     {
+        /// <summary>
+        /// Tab indexes, in the order the tabs are added.
+        /// </summary>
+        public static class SelectedPage
+        {
+            public const int Home = 0;
+        }
+
         #region Page Instances
         MainPage MainPage { get; set; }
         LoyaltyApp.Dravonix.Pages.BarcodePage BarcodePage { get; set; }

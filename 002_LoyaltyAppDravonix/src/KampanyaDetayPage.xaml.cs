@@ -154,11 +154,11 @@ namespace LoyaltyApp.Dravonix
                                 var text2 = "";
                               
                                 //kampanya tipi hediyekart ise
-                                if (kampanya.KampanyaTipi == KampanyaTipi.HediyeKart)
+                                if (kampanya.KampanyaTipi == KampanyaTipi.Kart)
                                 {
                                     // This is a synchronous call made during page load, before the
                                     // button is shown. It is true only when the service answers
-                                    // KampanyadaKartMevcut. Any other answer or any failure keeps
+                                    // OlaganKayit. Any other answer or any failure keeps
                                     // the default "KATIL" text.
                                     if (KartKontrol(SystemParameters.UserInfo.Id, kampanyaId))
                                         btnKatil.Text = "Katıldınız";
@@ -181,7 +181,7 @@ namespace LoyaltyApp.Dravonix
                                     kosulframe.IsVisible = false;
                                 }                             
 
-                                if (kampanya.KampanyaTipi == KampanyaTipi.Parabirimi || kampanya.KampanyaTipi == KampanyaTipi.Puan || kampanya.KampanyaTipi == KampanyaTipi.ProAktif)
+                                if (kampanya.KampanyaTipi == KampanyaTipi.Parabirimi || kampanya.KampanyaTipi == KampanyaTipi.Bonus || kampanya.KampanyaTipi == KampanyaTipi.ProAktif)
                                 {
                                     if (!string.IsNullOrEmpty(kampanya.KampanyaDetayIcerik))
                                     {
@@ -194,7 +194,7 @@ namespace LoyaltyApp.Dravonix
                                     }                                   
                                 }
 
-                                if (kampanya.KampanyaTipi == KampanyaTipi.Indirim || kampanya.KampanyaTipi == KampanyaTipi.HediyeKart)
+                                if (kampanya.KampanyaTipi == KampanyaTipi.Indirim || kampanya.KampanyaTipi == KampanyaTipi.Kart)
                                 {
                                     if (!string.IsNullOrEmpty(kampanya.KampanyaDetayIcerik))
                                     {
@@ -206,7 +206,7 @@ namespace LoyaltyApp.Dravonix
                                         kosulframe.IsVisible = false;
                                     }
                                 }
-                                if (kampanya.KampanyaTipi == KampanyaTipi.HediyeUrun)
+                                if (kampanya.KampanyaTipi == KampanyaTipi.Hediye)
                                 {
                                     if (!string.IsNullOrEmpty(kampanya.KampanyaDetayIcerik))
                                     {
@@ -295,7 +295,7 @@ namespace LoyaltyApp.Dravonix
                                 BottomBarCreater bottombar = new BottomBarCreater(2,false);
                                 bottombar.Change(2);
                             }
-                            else if (HediyeKartlari.servisSonuc == ServisSonuc.KampanyadaKartMevcut)
+                            else if (HediyeKartlari.servisSonuc == ServisSonuc.OlaganKayit)
                             {
                                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingSpinnerPage());
                                 DependencyService.Get<ILodingPageService>().ShowLoadingPage(new LoadingSpinnerPage());
@@ -343,7 +343,7 @@ namespace LoyaltyApp.Dravonix
 
 
             string json = JsonConvert.SerializeObject(values);
-            string URL = SystemParameters.BaseUrl + "/ HediyeKart/Ekle";
+            string URL = SystemParameters.BaseUrl + "/HediyeKart/Ekle";
 
             try
             {
@@ -370,7 +370,7 @@ namespace LoyaltyApp.Dravonix
                             {
                                 contain = false;                                
                             }
-                            else if (HediyeKartlari.servisSonuc == ServisSonuc.KampanyadaKartMevcut) contain = true;
+                            else if (HediyeKartlari.servisSonuc == ServisSonuc.OlaganKayit) contain = true;
                             else
                                 contain = false;                            
                         }

@@ -1,10 +1,8 @@
-using LoyaltyApp.Dravonix.Interfaces;
 using LoyaltyApp.Dravonix.ViewModels.CustomControls;
 using Xamarin.Forms;
 
 namespace LoyaltyApp.Dravonix
 {
-    using LoyaltyApp.Dravonix.Interfaces;
     using LoyaltyApp.Dravonix.Pages;
     using Xamarin.Forms;
 

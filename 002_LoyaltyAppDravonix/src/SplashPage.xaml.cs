@@ -121,7 +121,7 @@ namespace LoyaltyApp.Dravonix
                             var deserialize = Newtonsoft.Json.JsonConvert.DeserializeObject<Loyalty.Dto.Integration.MusteriGirisSonuc>(result);
                             var musteri = (MusteriDto)deserialize.Musteri;
                             
-                            if (deserialize.Sonuc == Loyalty.Dto.Enums.ServisSonuc.HataliSifre)
+                            if (deserialize.Sonuc == Loyalty.Dto.Enums.ServisSonuc.KullaniciGirisHata)
                             {
                                 await Navigation.PushAsync(new LoginWithPhone());
                             }

@@ -11,5 +11,9 @@ namespace Loyalty.Dto.Enums
         IlkUyelikHediyesi = 3,
         Kart = 4,
         PuaniBol = 5,
+        Parabirimi = 6,
+        ProAktif = 7,
+        XYAlinca = 8,
+        OfferCoupon = 9,
     }
 }

@@ -30,8 +30,8 @@ namespace LoyaltyApp.Dravonix.Pages
         internal async void StartBarcoding()
         {
             KameraItem.BackgroundColor = Color.FromHex(SystemParameters.GenelRenkKodu);
-            DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage());
-            DependencyService.Get<ILodingPageService>().ShowLoadingPage(new LoadingIndicatorPage());
+            DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingSpinnerPage());
+            DependencyService.Get<ILodingPageService>().ShowLoadingPage(new LoadingSpinnerPage());
             await Task.Delay(1500);
             DependencyService.Get<ILodingPageService>().HideLoadingPage();
             // H is the same list as SystemParameters.History, so RemoveAt below also changes H.
@@ -252,7 +252,7 @@ namespace LoyaltyApp.Dravonix.Pages
                         try
                         {
                             var sonuc = JsonConvert.DeserializeObject<Loyalty.Dto.Integration.BarkodOkuSonuc>(result);
-                            if (sonuc.ServisSonuc == Loyalty.Dto.Enums.ServiceResult.OK)
+                            if (sonuc.ServisSonuc == Loyalty.Dto.Enums.ServiceResult.Success)
                                 await PopupNavigation.Instance.PushAsync(new Popup.MessagePopup(sonuc.ResultMessage, "Tamam", true, false), false);
                             else
                                 await PopupNavigation.Instance.PushAsync(new Popup.MessagePopup(sonuc.ResultMessage, "Tamam", false, false), false);

@@ -121,7 +121,7 @@ namespace LoyaltyApp.Dravonix.Pages
                         {
                             MusteriGirisSonuc sonuc = JsonConvert.DeserializeObject<MusteriGirisSonuc>(result);
                             Loyalty.Dto.Objects.MusteriDto musteri = sonuc.Musteri;
-                            if (sonuc.Sonuc == ServisSonuc.YanlisSifre)
+                            if (sonuc.Sonuc == ServisSonuc.KullaniciGirisHata)
                             {
                                 await Task.Delay(10);
                                 labelHata.IsVisible = true;

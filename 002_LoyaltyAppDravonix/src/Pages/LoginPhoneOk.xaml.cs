@@ -200,13 +200,13 @@ namespace LoyaltyApp.Dravonix.Pages
                             MusteriGirisSonuc sonuc = JsonConvert.DeserializeObject<MusteriGirisSonuc>(result);
                             Loyalty.Dto.Objects.MusteriDto musteri = sonuc.Musteri;
 
-                            if (sonuc.Sonuc == ServisSonuc.MusteriBulunamadi)
+                            if (sonuc.Sonuc == ServisSonuc.KullaniciBulunamadi)
                             {
                                 await Task.Delay(10);
                                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new PhoneViewOkError());
                                 DependencyService.Get<ILodingPageService>().ShowLoadingPage(new PhoneViewOkError());
                             }
-                            else if(sonuc.Sonuc == ServisSonuc.FirmaTestaEklendi)
+                            else if(sonuc.Sonuc == ServisSonuc.YeniKullanici)
                             {
                                 SystemParameters.FirmaTest = sonuc.FirmaTest;
 

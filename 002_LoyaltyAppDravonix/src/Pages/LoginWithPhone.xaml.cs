@@ -107,10 +107,10 @@ namespace LoyaltyApp.Dravonix.Pages
                 flagImg.Source = uri;
                 string number = phone.NationalNumber.ToString();
                 phone = phoneUtil.Parse(number, countries[selectItem]);
-                string maskedStr = phoneUtil.Format(phone, PhoneNumberFormat.NATIONAL);
-                // Skips the first (country-code length + 2) characters of the national-format
-                // example, so the mask covers only the rest; a shorter formatted string would make
-                // Substring throw.
+                string maskedStr = phoneUtil.Format(phone, PhoneNumberFormat.INTERNATIONAL);
+                // Skips the "+code " prefix, (country-code length + 2) characters, of the
+                // international-format example, so the mask covers only the national digits; for TR
+                // "+90 212 345 67 89" leaves "212 345 67 89".
                 maskedStr = maskedStr.Substring(phone.CountryCode.ToString().Length + 2);
                 // numberLen counts the spaces-stripped characters left after that cut, parentheses
                 // and dashes included.

@@ -218,7 +218,7 @@ namespace LoyaltyApp.Dravonix.Pages
                             MusteriSonuc sonuc = JsonConvert.DeserializeObject<MusteriSonuc>(result);
                             var durum = sonuc.Sonuc;
                             SystemParameters.StrIlkUyelik = sonuc.StrIlkUyelik;
-                            if (sonuc.Sonuc == Loyalty.Dto.Enums.ServisSonuc.OK)
+                            if (sonuc.Sonuc == Loyalty.Dto.Enums.ServisSonuc.Basarili)
                             {
                                 SystemParameters.UserInfo.Id = musteriDto.Id;
                                 SystemParameters.UserInfo.Ismi = musteriDto.Adi + " " + musteriDto.Soyadi;
@@ -227,7 +227,7 @@ namespace LoyaltyApp.Dravonix.Pages
                                 WriteAccountToDevice(musteriDto.Telefon, musteriDto.Sifre, musteriDto.GirisKodu);
                                 ScreenFactory.CreateBottomBarCreater(false);
                             }
-                            else if (sonuc.Sonuc == Loyalty.Dto.Enums.ServisSonuc.IlkSifreGunc)
+                            else if (sonuc.Sonuc == Loyalty.Dto.Enums.ServisSonuc.HediyeKazanarakGiris)
                             {
                                 SystemParameters.UserInfo.Id = musteriDto.Id;
                                 SystemParameters.UserInfo.Ismi = musteriDto.Adi + " " + musteriDto.Soyadi;

@@ -82,8 +82,8 @@ namespace LoyaltyApp.Dravonix.Pages
 
         internal async void Starting()
         {
-            DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage());
-            DependencyService.Get<ILodingPageService>().ShowLoadingPage(new LoadingIndicatorPage());
+            DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingSpinnerPage());
+            DependencyService.Get<ILodingPageService>().ShowLoadingPage(new LoadingSpinnerPage());
             await Task.Delay(1500);
             DependencyService.Get<ILodingPageService>().HideLoadingPage();
             WebService(SystemParameters.UserInfo.Id);

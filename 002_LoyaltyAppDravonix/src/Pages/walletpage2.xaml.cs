@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.IO;
 using Loyalty.Dto;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using LoyaltyApp.Dravonix.Views;
 using Loyalty.Dto.Integration;

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Net;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Xamarin.Forms.Xaml;
 
 namespace LoyaltyApp.Dravonix.Views
 {

@@ -12,14 +12,14 @@ using Xamarin.Forms.Xaml;
 namespace LoyaltyApp.Dravonix.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SpendingView : ContentView
+    public partial class GroupSpendingView : ContentView
     {
         /// <summary>
-        /// Shared by every SpendingView instance, so the last list measured sets the value all of
+        /// Shared by every GroupSpendingView instance, so the last list measured sets the value all of
         /// them return.
         /// </summary>
         public static double height;
-        public SpendingView()
+        public GroupSpendingView()
         {
             InitializeComponent();
         }
@@ -294,7 +294,7 @@ namespace LoyaltyApp.Dravonix.Views
             var tapImage3 = new TapGestureRecognizer();
             // The recognizer sits on the outer stack, so tapping anywhere in the entry opens that
             // branch's details. PushAsync needs the hosting page to be inside a navigation stack.
-            tapImage3.Tapped += async (s, e) => await Navigation.PushAsync(new SpendingPage(tapped:true,subeId:subeId));
+            tapImage3.Tapped += async (s, e) => await Navigation.PushAsync(new SpendingPage(tekSube:true,subeId:subeId));
             stack.GestureRecognizers.Add(tapImage3);
 
             stack.Children.Add(stackYatay);

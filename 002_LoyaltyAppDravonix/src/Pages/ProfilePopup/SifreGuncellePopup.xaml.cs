@@ -100,12 +100,12 @@ namespace LoyaltyApp.Dravonix.Pages.ProfilePopup
                         {
                             MusteriGirisSonuc res = (MusteriGirisSonuc)JsonConvert.DeserializeObject<MusteriGirisSonuc>(result);
                             MusteriDto musteri = res.Musteri;
-                            if(res.Sonuc == Loyalty.Dto.Enums.ServisSonuc.Connection)
+                            if(res.Sonuc == Loyalty.Dto.Enums.ServisSonuc.Hata)
                             {
                               labelHata.Text = "Daha sonra tekrar dene";
                             }
                             
-                            if (res.Sonuc == Loyalty.Dto.Enums.ServisSonuc.Ok)
+                            if (res.Sonuc == Loyalty.Dto.Enums.ServisSonuc.Basarili)
                             {
                                 labelHata.Text = "Şifreniz başarıyla güncellenmiştir";
                                 labelHata.TextColor = Color.Green;

@@ -1,0 +1,7 @@
+namespace Loyalty.Dto.Integration
+{
+    public class BarkodSonuc
+    {
+        public string barkod { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using Loyalty.Dto.Objects;
+
+namespace Loyalty.Dto.Integration
+{
+    public class MusteriKayitIstek
+    {
+        public ServisKullaniciBilgileri ServisKullaniciBilgileri { get; set; }
+
+        public MusteriDto musteriDto { get; set; }
+    }
+}
