@@ -163,7 +163,7 @@ namespace LoyaltyApp.Dravonix
         {
 
             // Web sitesi google.com'a simple bir request göndererek internet bağlantısını kontrol ediyoruz.
-            string url = "http://www.google.com/";
+            string url = SystemParameters.InternetKontrolUrl;
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);

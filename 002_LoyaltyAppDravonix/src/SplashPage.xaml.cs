@@ -154,7 +154,7 @@ namespace LoyaltyApp.Dravonix
 
         public bool CheckInternetConnection()
         {
-            string URL = "http://www.google.com/";
+            string URL = SystemParameters.InternetKontrolUrl;
             try
             {
                 var httpWebRequest = (HttpWebRequest)WebRequest.Create(URL);
