@@ -408,11 +408,12 @@ namespace LoyaltyApp.Dravonix
                 request.Method = "HEAD";
                 //Getting the Web Response.
                 HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-                //Returns TRUE if the Status code == 200
+                //Returns TRUE if the Status code == 200. It is read before Close, after which the
+                // response can no longer be read. GetResponse throws for error statuses, and those
+                // land in the catch and return false.
+                bool ok = (response.StatusCode == HttpStatusCode.OK);
                 response.Close();
-                // The status code stays readable after Close. GetResponse throws for error
-                // statuses, and those land in the catch and return false.
-                return (response.StatusCode == HttpStatusCode.OK);
+                return ok;
             }
             catch
             {

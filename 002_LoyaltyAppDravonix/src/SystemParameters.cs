@@ -27,7 +27,7 @@ namespace LoyaltyApp.Dravonix
             public static string BaseUrl { get; } = System.Environment.GetEnvironmentVariable("LOYALTY_BASE_URL") ?? "http://integration.loyalty.example";
 
         public static string ImagePathUrl { get; } = System.Environment.GetEnvironmentVariable("LOYALTY_IMAGE_URL") ?? "http://admin.loyalty.example";
-        public static string InternetKontrolUrl { get; } = System.Environment.GetEnvironmentVariable("LOYALTY_PROBE_URL") ?? "http://www.google.com/";
+        public static string InternetKontrolUrl => System.Environment.GetEnvironmentVariable("LOYALTY_PROBE_URL") ?? "http://www.google.com/";
         public static int FirmaId { get; set; } = 16;
         public static string GenelRenkKodu { get; set; } = "#9f3123";
         public static string AppName { get; set; } = "Sample Brand";

@@ -17,6 +17,9 @@ namespace LoyaltyService
 {
     public static class LoyaltyServer
     {
+        /// <summary>The state of the service started last; where a user would read the SMS, a test reads it.</summary>
+        public static Store Store { get; private set; }
+
         public static void Main(string[] args)
         {
             Start(args.Length > 0 ? args[0] : "5080").WaitForShutdown();
@@ -28,7 +31,7 @@ namespace LoyaltyService
             builder.Logging.ClearProviders();
             var app = builder.Build();
             app.Urls.Add("http://127.0.0.1:" + port);
-            var store = Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            var store = Store = Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
 
             app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "img")), RequestPath = "/img" });
             app.MapGet("/", () => "OK");

@@ -30,6 +30,8 @@ namespace PhoneHost
         public static Phone Start()
         {
             if (Current != null) return Current;
+            // Timers and the service's requests both need pool threads while the UI thread waits on HTTP.
+            System.Threading.ThreadPool.SetMinThreads(32, 32);
             var phone = Current = new Phone();
             phone.Ui.Error += e => { phone.Errors.Add(e.ToString()); Console.WriteLine("[app error] " + e); };
             phone.Ui.Invoke(() =>

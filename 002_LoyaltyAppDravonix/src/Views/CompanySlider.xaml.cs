@@ -364,10 +364,11 @@ namespace LoyaltyApp.Dravonix.Views
                 HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
                 request.Method = "HEAD";
                 HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-                // The response is closed before StatusCode is read; the status value is already
-                // stored on the response object.
+                // StatusCode is read before the response is closed; a closed response can no
+                // longer be read.
+                bool ok = (response.StatusCode == HttpStatusCode.OK);
                 response.Close();
-                return (response.StatusCode == HttpStatusCode.OK);
+                return ok;
             }
             catch
             {

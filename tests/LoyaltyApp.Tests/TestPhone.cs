@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using LoyaltyService;
+using PhoneHost;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LoyaltyApp.Tests
+{
+    /// <summary>
+    /// The app on the phone stand-in against the service stand-in, both in this process, with the account
+    /// file in a folder of its own.
+    /// </summary>
+    public static class TestPhone
+    {
+        static readonly Lazy<Phone> phone = new Lazy<Phone>(() =>
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("loyalty-tests").FullName);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            listener.Stop();
+            Program.UseLocalService(port);
+            return Phone.Start();
+        });
+
+        public static Phone Phone => phone.Value;
+        public static Store Service => LoyaltyServer.Store;
+        public static string AccountFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DravonixLoyaltyUserAccountDetail.txt");
+
+        /// <summary>Starts the app, signed out unless keepAccount, and returns the screen after the splash.</summary>
+        public static string Start(bool keepAccount = false)
+        {
+            if (!keepAccount) File.Delete(AccountFile);
+            Phone.Launch();
+            return Phone.Do("wait 2.5");
+        }
+
+        /// <summary>Runs the commands in turn and returns the last screen.</summary>
+        public static string Do(params string[] commands)
+        {
+            string screen = null;
+            foreach (var command in commands) { screen = Phone.Do(command); Console.WriteLine("> " + command + "\n" + screen); }
+            return screen;
+        }
+
+        public static string SmsCode(string telefon) => Service.Musteriler.First(m => m.Telefon == telefon).Sifre;
+
+        /// <summary>Signs in from the start with the phone number and the code the service sent to it.</summary>
+        public static string SignIn(string telefon = "5321234567")
+        {
+            Start();
+            Do("type PhoneNumberLabel " + telefon, "tap DEVAM");
+            return Do("type DogrulamaKodu " + SmsCode(telefon), "tap DEVAM");
+        }
+    }
+}
