@@ -117,8 +117,8 @@ namespace LoyaltyService
         }
 
         /// <summary>
-        /// Saves the customer's details. The first registration approves the membership and gives the
-        /// first-membership gift when a campaign offers one.
+        /// Saves the customer's details, which need a name and a surname. The first registration approves
+        /// the membership and gives the first-membership gift when a campaign offers one.
         /// </summary>
         public MusteriSonuc MusteriGuncelle(MusteriKayitIstek istek)
         {
@@ -126,6 +126,8 @@ namespace LoyaltyService
             var musteri = yeni == null ? null : Musteri(yeni.Id);
             if (musteri == null)
                 return new MusteriSonuc { Sonuc = ServisSonuc.KullaniciBulunamadi };
+            if (string.IsNullOrWhiteSpace(yeni.Adi) || string.IsNullOrWhiteSpace(yeni.Soyadi))
+                return new MusteriSonuc { Sonuc = ServisSonuc.Hata };
             musteri.Adi = yeni.Adi;
             musteri.Soyadi = yeni.Soyadi;
             musteri.Mail = yeni.Mail;

@@ -144,7 +144,7 @@ namespace PhoneHost
                     switch (verb)
                     {
                         case "tap": return Tap(arg);
-                        case "type": return parts.Length < 3 ? "usage: type NAME TEXT" : Type(parts[1], parts[2]);
+                        case "type": return parts.Length < 2 ? "usage: type NAME TEXT" : Type(parts[1], parts.Length > 2 ? parts[2] : "");
                         case "back": return Back();
                         case "scan":
                             if (camera == null) return "the camera is not open";

@@ -44,9 +44,29 @@ namespace LoyaltyApp.Tests
         public static string Do(params string[] commands)
         {
             string screen = null;
-            foreach (var command in commands) { screen = Phone.Do(command); Console.WriteLine("> " + command + "\n" + screen); }
+            foreach (var command in commands) screen = Phone.Do(command);
             return screen;
         }
+
+        /// <summary>The element of the app named NAME in its XAML.</summary>
+        public static Xamarin.Forms.VisualElement Find(string name) => Phone.Ui.Invoke(() => Find(Xamarin.Forms.Application.Current.MainPage, name));
+
+        static Xamarin.Forms.VisualElement Find(Xamarin.Forms.Element element, string name)
+        {
+            if (element.StyleId == name) return (Xamarin.Forms.VisualElement)element;
+            var children = element is Xamarin.Forms.IPageContainer<Xamarin.Forms.Page> pages ? new Xamarin.Forms.Element[] { pages.CurrentPage } : ((Xamarin.Forms.IElementController)element).LogicalChildren.ToArray();
+            return children.Select(c => Find(c, name)).FirstOrDefault(e => e != null);
+        }
+
+        /// <summary>Registers a new customer from the start and returns the screen the form leads to.</summary>
+        public static string Register(string telefon)
+        {
+            SignIn(telefon);
+            return Do("type entryIsim Ali", "type entrySoyIsim Demir", "tap chkDogumKontrol", "tap switchKhkkonay", "tap switchSozlesmeonay", "tap Kayıt Ol", "tap Tamam");
+        }
+
+        /// <summary>Scans a receipt on the barcode tab and closes the service's answer.</summary>
+        public static string Scan(string barkod) => Do("tap ic_action_barcode.png", "wait 2", "tap Hesaptaki QR Kodu Oku", "scan " + barkod, "tap Tamam");
 
         public static string SmsCode(string telefon) => Service.Musteriler.First(m => m.Telefon == telefon).Sifre;
 

@@ -95,7 +95,7 @@ namespace LoyaltyApp.Dravonix.Pages
             values.ServisKullaniciBilgileri = new Loyalty.Dto.Integration.ServisKullaniciBilgileri();
             values.ServisKullaniciBilgileri.KullaniciAdi = "<service-user>";
             values.ServisKullaniciBilgileri.Sifresi = "<service-password>";
-            values.ServisKullaniciBilgileri.FirmaBilgi = 1;
+            values.ServisKullaniciBilgileri.FirmaBilgi = SystemParameters.FirmaId;
             values.MailYadaTelefon = mailYadaTelefon;
             values.Sifre = sifre;
             string json = JsonConvert.SerializeObject(values);

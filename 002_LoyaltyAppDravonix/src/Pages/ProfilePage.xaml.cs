@@ -278,7 +278,7 @@ namespace LoyaltyApp.Dravonix.Pages
                             try
                             {
 
-                                Loyalty.Dto.Integration.MusteriSonuc musteriSonuc = new Loyalty.Dto.Integration.MusteriSonuc();
+                                Loyalty.Dto.Integration.MusteriSonuc musteriSonuc = Newtonsoft.Json.JsonConvert.DeserializeObject<Loyalty.Dto.Integration.MusteriSonuc>(result);
 
                                 if (musteriSonuc.Sonuc == Loyalty.Dto.Enums.ServisSonuc.Basarili)
                                 {
