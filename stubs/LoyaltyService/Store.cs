@@ -137,7 +137,7 @@ namespace LoyaltyService
             musteri.SmsBildirim = yeni.SmsBildirim;
             if (yeni.GirisKodu != null) musteri.GirisKodu = yeni.GirisKodu;
             if (yeni.BildirimId != null) musteri.BildirimId = yeni.BildirimId;
-            var sonuc = new MusteriSonuc { Sonuc = ServisSonuc.Basarili, FirmaDto = new FirmaDto { BonusIsmi = Firma.BonusIsmi, Hakkimizda = Firma.Hakkimizda } };
+            var sonuc = new MusteriSonuc { Sonuc = ServisSonuc.Basarili, FirmaDto = FirmaGetir() };
             if (yeni.ilkGuncelleme && !musteri.UyelikOnay)
             {
                 musteri.KhkkOnay = musteri.UyelikOnay = true;

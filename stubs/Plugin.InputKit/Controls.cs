@@ -6,7 +6,7 @@ using Xamarin.Forms;
 
 namespace Plugin.InputKit.Shared.Controls
 {
-    public enum AnnotationType { None, LettersOnly, DigitsOnly, NonDigitsOnly, Decimal, Email, Password, Phone }
+    public enum AnnotationType { None, Email, Password, Phone }
 
     public class AdvancedEntry : ContentView
     {
@@ -45,7 +45,7 @@ namespace Plugin.InputKit.Shared.Controls
 
     public class CheckBox : ContentView
     {
-        public enum CheckType { Box, Check, Cross, Star, Material }
+        public enum CheckType { Box, Check }
 
         bool isChecked;
         public event EventHandler CheckChanged;

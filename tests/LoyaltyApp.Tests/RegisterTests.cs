@@ -6,17 +6,10 @@ namespace LoyaltyApp.Tests
 {
     public class RegisterTests
     {
-        static string Register(string telefon)
-        {
-            Start();
-            Do("type PhoneNumberLabel " + telefon, "tap DEVAM");
-            return Do("type DogrulamaKodu " + SmsCode(telefon), "tap DEVAM");
-        }
-
         [Fact]
         public void A_complete_form_registers_saves_the_account_and_welcomes_with_the_first_membership_gift()
         {
-            Register("5559990010");
+            SignIn("5559990010");
             var screen = Do("type entryIsim Ali", "type entrySoyIsim Demir", "type entryMail ali@example.com", "type dateDogumTarihi 1990-04-23",
                 "tap switchKhkkonay", "tap switchSozlesmeonay", "tap Kayıt Ol");
             Assert.Contains("== BottomBarPage: Anasayfa ==", screen);
@@ -28,7 +21,7 @@ namespace LoyaltyApp.Tests
         [Fact]
         public void Each_missing_approval_or_wrong_field_gives_its_message_and_keeps_the_button()
         {
-            Register("5559990011");
+            SignIn("5559990011");
             Assert.Contains("Boş alanları doldurun.", Do("tap Kayıt Ol"));
             Assert.Contains("Boş alanları doldurun.", Do("type entryIsim Ali", "type entrySoyIsim Demir", "tap Kayıt Ol"));
             Assert.Contains("Epostanız (ali@) hatalıdır.", Do("tap chkDogumKontrol", "type entryMail ali@", "tap Kayıt Ol"));
@@ -41,7 +34,7 @@ namespace LoyaltyApp.Tests
         [Fact]
         public void The_kvkk_and_agreement_links_open_their_pages()
         {
-            Register("5559990012");
+            SignIn("5559990012");
             Assert.Contains("== KvkkPage", Do("tap KVKK aydınlatma metni"));
             Assert.Contains("== UyelikSozlesme", Do("back", "tap Kullanım koşulları ve üyelik sözleşmesi"));
         }
