@@ -3,6 +3,7 @@
 // sizes are estimated from text on a 360 x 640 screen.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -16,10 +17,10 @@ using Xamarin.Forms.Internals;
 
 namespace PhoneHost
 {
-    public class UiThread : SynchronizationContext
+    public class UiThread : SynchronizationContext, IObserver<System.Diagnostics.DiagnosticListener>, IObserver<KeyValuePair<string, object>>
     {
         readonly BlockingCollection<(Action action, bool tick)> queue = new BlockingCollection<(Action, bool)>();
-        int pending;
+        int pending, requests;
         long lastWork;
         public Thread Thread { get; }
         public event Action<Exception> Error;
@@ -28,7 +29,18 @@ namespace PhoneHost
         {
             Thread = new Thread(Loop) { IsBackground = true, Name = "ui" };
             Thread.Start();
+            System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(this);
         }
+
+        // The app's HTTP requests in flight keep the screen from settling too: the screen waits on their answers.
+        public void OnNext(System.Diagnostics.DiagnosticListener listener) { if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this); }
+        public void OnNext(KeyValuePair<string, object> e)
+        {
+            if (e.Key == "System.Net.Http.Request") Interlocked.Increment(ref requests);
+            else if (e.Key == "System.Net.Http.Response") { Interlocked.Exchange(ref lastWork, Environment.TickCount64); Interlocked.Decrement(ref requests); }
+        }
+        public void OnCompleted() { }
+        public void OnError(Exception error) { }
 
         void Loop()
         {
@@ -75,7 +87,7 @@ namespace PhoneHost
             var end = Environment.TickCount64 + maxMs;
             while (Environment.TickCount64 < end)
             {
-                if (Volatile.Read(ref pending) == 0 && Environment.TickCount64 - Interlocked.Read(ref lastWork) >= quietMs) return;
+                if (Volatile.Read(ref pending) == 0 && Volatile.Read(ref requests) == 0 && Environment.TickCount64 - Interlocked.Read(ref lastWork) >= quietMs) return;
                 Thread.Sleep(20);
             }
         }
