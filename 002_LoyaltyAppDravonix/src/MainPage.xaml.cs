@@ -172,7 +172,7 @@ namespace LoyaltyApp.Dravonix
             // any exception thrown here is not observed by a caller.
             bool action = await base.DisplayAlert("Uyarı", "Uygulamadan çıkış yapmak istediğinizden emin misiniz?", "Evet", "Hayır");
             if (action)
-                Process.GetCurrentProcess().CloseMainWindow();
+                Process.GetCurrentProcess().Kill();
 
 
         }

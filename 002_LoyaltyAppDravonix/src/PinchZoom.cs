@@ -113,7 +113,7 @@ namespace LoyaltyApp.Dravonix
                     if (canMoveY)
                     {
                         var minY = (height - Application.Current.MainPage.Height / 2) * -1;
-                        var maxY = Math.Min(Application.Current.MainPage.Width / 2, height / 2);
+                        var maxY = Math.Min(Application.Current.MainPage.Height / 2, height / 2);
 
                         if (newY < minY)
                         {

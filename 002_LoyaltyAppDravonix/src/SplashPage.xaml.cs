@@ -42,7 +42,7 @@ namespace LoyaltyApp.Dravonix
         protected async override void OnAppearing()
         {
             base.OnAppearing();
-            if (CheckInternetConnection())
+            if (await CheckInternetConnection())
                 controlAsync();
             else
             {
@@ -105,14 +105,14 @@ namespace LoyaltyApp.Dravonix
 
                 try
                 {
-                    using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
 
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
@@ -137,13 +137,13 @@ namespace LoyaltyApp.Dravonix
                         }
                         catch (Exception ex)
                         {
-                          
+                            await Navigation.PushAsync(new LoginWithPhone());
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-             
+                    await Navigation.PushAsync(new LoginWithPhone());
                 }
             }
             catch (Exception ex)
@@ -152,14 +152,14 @@ namespace LoyaltyApp.Dravonix
             }
         }
 
-        public bool CheckInternetConnection()
+        public async Task<bool> CheckInternetConnection()
         {
             string URL = SystemParameters.InternetKontrolUrl;
             try
             {
                 var httpWebRequest = (HttpWebRequest)WebRequest.Create(URL);
                 httpWebRequest.Timeout = 5000;
-                var httpWebResponse = httpWebRequest.GetResponse();
+                var httpWebResponse = await httpWebRequest.GetResponseAsync();
                 httpWebResponse.Close();
                 return true;
             }

@@ -1,4 +1,5 @@
 using System.IO;
+using LoyaltyApp.Dravonix;
 using Xunit;
 using static LoyaltyApp.Tests.TestPhone;
 
@@ -19,6 +20,23 @@ namespace LoyaltyApp.Tests
 
             Assert.Contains("Hata oluştu!.", Do("tap Tamam", "type entryIsim", "tap Bilgilerimi Güncelle"));
             Assert.Contains("Geçerli bir mail adresi yazınız.", Do("tap Tamam", "type entryIsim Veli", "type entryMail veli@", "tap Bilgilerimi Güncelle"));
+        }
+
+        [Fact]
+        public void A_profile_the_service_refuses_to_load_or_update_says_so()
+        {
+            SignIn();
+            SystemParameters.FirmaId = 999;
+            try
+            {
+                Assert.Contains("Hata oluştu!.", Do("tap ic_action_person_pin.png"));
+                Assert.Contains("Hata oluştu!.", Do("tap Tamam", "tap Bilgilerimi Güncelle"));
+                Assert.Empty(Phone.Errors);
+            }
+            finally
+            {
+                SystemParameters.FirmaId = 16;
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.IO;
+using LoyaltyApp.Dravonix;
 using Xunit;
 using static LoyaltyApp.Tests.TestPhone;
 
@@ -29,6 +30,23 @@ namespace LoyaltyApp.Tests
             var screen = Do("tap switchKhkkonay", "tap Kayıt Ol");
             Assert.Contains("Kullanım koşulları ve üyelik sözleşmesi onaylamanız gerekmektedir.", screen);
             Assert.Contains("[Kayıt Ol]", screen);
+        }
+
+        [Fact]
+        public void A_registration_the_service_refuses_says_so_and_gives_the_button_back()
+        {
+            SignIn("5559990013");
+            SystemParameters.FirmaId = 999;
+            try
+            {
+                var screen = Do("type entryIsim Ali", "type entrySoyIsim Demir", "tap chkDogumKontrol", "tap switchKhkkonay", "tap switchSozlesmeonay", "tap Kayıt Ol");
+                Assert.Contains("Hata oluştu!.", screen);
+                Assert.Contains("[Kayıt Ol]", screen);
+            }
+            finally
+            {
+                SystemParameters.FirmaId = 16;
+            }
         }
 
         [Fact]

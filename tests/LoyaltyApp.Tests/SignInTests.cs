@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using LoyaltyApp.Dravonix;
+using LoyaltyApp.Dravonix.Pages;
 using Xunit;
 using static LoyaltyApp.Tests.TestPhone;
 
@@ -25,6 +28,21 @@ namespace LoyaltyApp.Tests
             SignIn();
             File.WriteAllText(AccountFile, saved);
             Assert.Contains("== LoginWithPhone ==", Start(keepAccount: true));
+        }
+
+        [Fact]
+        public void A_saved_account_the_service_refuses_hands_the_splash_over_to_phone_sign_in()
+        {
+            SignIn();
+            SystemParameters.FirmaId = 999;
+            try
+            {
+                Assert.Contains("== LoginWithPhone ==", Start(keepAccount: true));
+            }
+            finally
+            {
+                SystemParameters.FirmaId = 16;
+            }
         }
 
         [Fact]
@@ -72,6 +90,7 @@ namespace LoyaltyApp.Tests
             screen = Do("type picker +1", "type PhoneNumberLabel 2015550123");
             Assert.Contains("/img/flags/US.png]", screen);
             Assert.Contains("<entry PhoneNumberLabel: 201-555-0123>", screen);
+            Assert.Contains("<entry PhoneNumberLabel: 1234 5678>", Do("type picker +800", "type PhoneNumberLabel 12345678"));
         }
 
         [Fact]
@@ -116,6 +135,7 @@ namespace LoyaltyApp.Tests
             Assert.Contains("Tekrar Gönder!", Do("wait 66"));
             var screen = Do("tap Tekrar Gönder!");
             Assert.Contains("60 saniye bekleyip tekrar isteyebilirsiniz.", screen);
+            Assert.Equal(1, Phone.Ui.Invoke(() => Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count(p => p is LoginPhoneOk)));
             Assert.Contains("== BottomBarPage", Do("type DogrulamaKodu " + SmsCode("5559990003"), "tap DEVAM", "type entryIsim X", "type entrySoyIsim Y", "tap chkDogumKontrol", "tap switchKhkkonay", "tap switchSozlesmeonay", "tap Kayıt Ol"));
         }
     }

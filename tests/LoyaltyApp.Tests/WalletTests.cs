@@ -53,8 +53,10 @@ namespace LoyaltyApp.Tests
             Assert.Contains("== SpendingPage", screen);
             Assert.DoesNotContain("Kadıköy Şube", screen);
 
-            screen = Do("back", "tap Hediyeler");
+            screen = Do("back", "tap Hediyeler", "tap Hediyeler");
             Assert.Contains("Hoş Geldin Hediyesi Tatlı Hediyesi", screen);
+            Assert.False(Find("GrupHarcamaView").IsVisible);
+            Assert.Single(((Xamarin.Forms.Layout<Xamarin.Forms.View>)Find("GiftView")).Children);
             Assert.DoesNotContain("Kullan", screen);
             Assert.Contains("2/5\n  Kahve Kartı", Do("tap Kartlar"));
 

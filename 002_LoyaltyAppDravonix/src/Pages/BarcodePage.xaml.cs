@@ -104,10 +104,10 @@ namespace LoyaltyApp.Dravonix.Pages
             return true;
         }
         /// <summary>
-        /// Sends the request synchronously, so the calling timer tick waits for the reply. Any
-        /// failure, including a null reply object, leaves the current QR image and label unchanged.
+        /// Sends the request without holding up the timer tick; the QR image and label change when
+        /// the reply comes. Any failure, including a null reply object, leaves the current QR image and label unchanged.
         /// </summary>
-        public void WebService()
+        public async void WebService()
         {
             Loyalty.Dto.Integration.BarkodIstek values = new Loyalty.Dto.Integration.BarkodIstek();
             values.skb = new Loyalty.Dto.Integration.ServisKullaniciBilgileri();
@@ -126,14 +126,14 @@ namespace LoyaltyApp.Dravonix.Pages
                 httpWebRequest.Method = "POST";
                 try
                 {
-                    using (var streamWriter = new System.IO.StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new System.IO.StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
 
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     using (var streamReader = new System.IO.StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
@@ -239,13 +239,13 @@ namespace LoyaltyApp.Dravonix.Pages
                 httpWebRequest.Method = "POST";
                 try
                 {
-                    using (var streamWriter = new System.IO.StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new System.IO.StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     using (var streamReader = new System.IO.StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();

@@ -107,13 +107,13 @@ namespace LoyaltyApp.Dravonix.Pages
                 httpWebRequest.Method = "POST";
                 try
                 {
-                    using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
@@ -128,7 +128,7 @@ namespace LoyaltyApp.Dravonix.Pages
                                 labelHata.Text = "Kullanıcı adınız veya şifreniz yanlış.";
                                 animationLayout.Children.Remove(animationVieww);
                             }
-                            if (musteri.KhkkOnay==true && musteri.UyelikOnay==true)
+                            else if (musteri != null && musteri.KhkkOnay==true && musteri.UyelikOnay==true)
                             {
                                 WriteAccountToDevice();
                                 await Task.Delay(10);
@@ -139,18 +139,29 @@ namespace LoyaltyApp.Dravonix.Pages
                                 SystemParameters.SetUserInfo(musteri,sonuc.FirmaIsmi, sonuc.BonusIsmi, sonuc.FirmaId,sonuc.FirmaTest);
                                 ScreenFactory.CreateBottomBarCreater(false);
                             }
-                           
+                            else
+                            {
+                                labelHata.IsVisible = true;
+                                labelHata.Text = musteri == null ? "Hata oluştu!." : "KVKK ve üyelik sözleşmesi onaylanmamış.";
+                                animationLayout.Children.Remove(animationVieww);
+                            }
                         }
                         catch (Exception ex)
                         {
                             System.Diagnostics.Debug.WriteLine(ex);
+                            labelHata.IsVisible = true;
+                            labelHata.Text = "Hata oluştu!.";
+                            animationLayout.Children.Remove(animationVieww);
                         }                  
                     }
                                         
                 }
                 catch (WebException ex)
                 {
-                    string resp = new StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
+                    string resp = ex.Response != null ? new StreamReader(ex.Response.GetResponseStream()).ReadToEnd() : null;
+                    labelHata.IsVisible = true;
+                    labelHata.Text = "Hata oluştu!.";
+                    animationLayout.Children.Remove(animationVieww);
                 }
             }
             catch (Exception ex)

@@ -103,6 +103,8 @@ namespace LoyaltyApp.Dravonix.Pages
             values.skb.Sifresi = "SERVICE_PASSWORD";
             values.skb.FirmaBilgi = SystemParameters.FirmaId;
             values.telefonNumarasi = telefonNumarasi;
+            values.girisKodu = guid;
+            values.bildirimId = SystemParameters.BildirimId;
 
             string json = JsonConvert.SerializeObject(values);
 
@@ -116,14 +118,14 @@ namespace LoyaltyApp.Dravonix.Pages
 
                 try
                 {
-                    using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
 
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
 
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
@@ -134,7 +136,9 @@ namespace LoyaltyApp.Dravonix.Pages
 
                             int Id = sonuc.musteriDto.Id;
                             await Task.Delay(10);
-                            await Navigation.PushAsync(new LoginPhoneOk(telefonNumarasi, Id, guid.ToString()));
+                            // The new page, with its own countdown, takes this one's place.
+                            Navigation.InsertPageBefore(new LoginPhoneOk(telefonNumarasi, Id, guid.ToString()), this);
+                            await Navigation.PopAsync();
                         }
                         catch (Exception e)
                         {
@@ -156,7 +160,7 @@ namespace LoyaltyApp.Dravonix.Pages
 
         void BackGes_Tapped(object sender, EventArgs e)
         {
-            Application.Current.MainPage.Navigation.PushAsync(new LoginWithPhone());
+            Application.Current.MainPage.Navigation.PopAsync();
         }
 
         public async void WebServiceAsync(string mailYadaTelefon, string sifre, int Id, string guid)
@@ -183,14 +187,14 @@ namespace LoyaltyApp.Dravonix.Pages
 
                 try
                 {
-                    using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
 
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
 
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {

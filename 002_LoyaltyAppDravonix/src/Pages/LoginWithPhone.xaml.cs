@@ -101,12 +101,12 @@ namespace LoyaltyApp.Dravonix.Pages
                 PhoneNumber phone = new PhoneNumber();
                 var selectItem = picker.Items[picker.SelectedIndex];
                 // The example number for the picked region supplies both the mask shape and its
-                // digit count.
-                phone = phoneUtil.GetExampleNumber(countries[selectItem]);
+                // digit count; a non-geographic code (region "001") takes its own example.
+                phone = phoneUtil.GetExampleNumber(countries[selectItem]) ?? phoneUtil.GetExampleNumberForNonGeoEntity(int.Parse(selectItem.Substring(1)));
                 var uri = SystemParameters.BaseUrl + "/img/flags/" + countries[selectItem].ToString() + ".png";
                 flagImg.Source = uri;
                 string number = phone.NationalNumber.ToString();
-                phone = phoneUtil.Parse(number, countries[selectItem]);
+                phone = phoneUtil.Parse(selectItem + number, countries[selectItem]);
                 string maskedStr = phoneUtil.Format(phone, PhoneNumberFormat.INTERNATIONAL);
                 // Skips the "+code " prefix, (country-code length + 2) characters, of the
                 // international-format example, so the mask covers only the national digits; for TR
@@ -148,13 +148,13 @@ namespace LoyaltyApp.Dravonix.Pages
                 httpWebRequest.Method = "POST";
                 try
                 {
-                    using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
@@ -187,8 +187,8 @@ namespace LoyaltyApp.Dravonix.Pages
         }
         async void LoginButton_Clicked(object sender, EventArgs e)
         {
-            // Only an empty entry is rejected; a partly filled number is still sent.
-            if (!string.IsNullOrEmpty(PhoneNumberLabel.Text))
+            // Only a number that fills the mask (numberLen characters, spaces aside) is sent.
+            if (!string.IsNullOrEmpty(PhoneNumberLabel.Text) && PhoneNumberLabel.Text.Replace(" ", "").Length == numberLen)
             {
                 // Spaces from the mask are stripped; other mask characters stay in the number
                 // sent.

@@ -91,7 +91,7 @@ namespace LoyaltyApp.Dravonix.Pages
         {
         }
 
-        public void WebService()
+        public async void WebService()
         {
             Loyalty.Dto.Integration.MusteriIdIstek servisKullaniciBilgileri = new Loyalty.Dto.Integration.MusteriIdIstek();
             servisKullaniciBilgileri.skb = new Loyalty.Dto.Integration.ServisKullaniciBilgileri();
@@ -111,13 +111,13 @@ namespace LoyaltyApp.Dravonix.Pages
 
                 try
                 {
-                    using (var streamWriter = new System.IO.StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new System.IO.StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(jsonString);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
-                    var httpResponse = (System.Net.HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (System.Net.HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     using (var streamReader = new System.IO.StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
@@ -129,7 +129,7 @@ namespace LoyaltyApp.Dravonix.Pages
                             entrySoyIsim.Text = musteriSonuc.Soyadi;
                             entryTel.Text = musteriSonuc.Telefon;
                             entryTel.IsEnabled = false;
-                            entryMail.Text = musteriSonuc.Mail.Trim();
+                            entryMail.Text = musteriSonuc.Mail?.Trim();
                             dateDogumTarihi.Date = new DateTime(musteriSonuc.DogumTarihi.Year, musteriSonuc.DogumTarihi.Month, musteriSonuc.DogumTarihi.Day);
                             CinsiyetRadio.IsEnabled = false;
                             checkstack.IsVisible = false;
@@ -174,12 +174,14 @@ namespace LoyaltyApp.Dravonix.Pages
                         }
                         catch (Exception)
                         {
+                            await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Popup.MessagePopup("Hata oluştu!.", "Tamam", false, false), true);
                         }
                     }
                 }
                 catch (System.Net.WebException ex)
                 {
-                    var resp = new System.IO.StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
+                    var resp = ex.Response != null ? new System.IO.StreamReader(ex.Response.GetResponseStream()).ReadToEnd() : null;
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Popup.MessagePopup("Hata oluştu!.", "Tamam", false, false), true);
                 }
             }
             catch (Exception)
@@ -192,9 +194,9 @@ namespace LoyaltyApp.Dravonix.Pages
             bool kontrol = true;
             string mail = "";
 
-            if (!string.IsNullOrEmpty(entryMail.Text.Trim()))
+            if (!string.IsNullOrEmpty(entryMail.Text?.Trim()))
             {
-                if (System.Text.RegularExpressions.Regex.Match(entryMail.Text.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Success)
+                if (System.Text.RegularExpressions.Regex.Match(entryMail.Text.Trim(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$").Success)
                 {
                     mail = entryMail.Text.Trim();
                 }
@@ -232,7 +234,7 @@ namespace LoyaltyApp.Dravonix.Pages
                 if (CinsiyetRadio.SelectedIndex == 0)
                     mdto.Cinsiyet = "Erkek";
 
-                else
+                else if (CinsiyetRadio.SelectedIndex == 1)
                     mdto.Cinsiyet = "Kadın";
 
                 if (switchBildirimOnay.IsToggled)
@@ -265,13 +267,13 @@ namespace LoyaltyApp.Dravonix.Pages
 
                     try
                     {
-                        using (var streamWriter = new System.IO.StreamWriter(httpWebRequest.GetRequestStream()))
+                        using (var streamWriter = new System.IO.StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                         {
                             streamWriter.Write(jsonString);
                             streamWriter.Flush();
                             streamWriter.Close();
                         }
-                        var httpResponse = (System.Net.HttpWebResponse)httpWebRequest.GetResponse();
+                        var httpResponse = (System.Net.HttpWebResponse)await httpWebRequest.GetResponseAsync();
                         using (var streamReader = new System.IO.StreamReader(httpResponse.GetResponseStream()))
                         {
                             var result = streamReader.ReadToEnd();
@@ -298,12 +300,14 @@ namespace LoyaltyApp.Dravonix.Pages
                             }
                             catch (Exception ex)
                             {
+                                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Popup.MessagePopup("Hata oluştu!.", "Tamam", false, false), true);
                             }
                         }
                     }
                     catch (System.Net.WebException ex)
                     {
-                        var resp = new System.IO.StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
+                        var resp = ex.Response != null ? new System.IO.StreamReader(ex.Response.GetResponseStream()).ReadToEnd() : null;
+                        await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Popup.MessagePopup("Hata oluştu!.", "Tamam", false, false), true);
                     }
                 }
                 catch (Exception ex)

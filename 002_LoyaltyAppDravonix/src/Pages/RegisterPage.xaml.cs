@@ -64,7 +64,7 @@ namespace LoyaltyApp.Dravonix.Pages
                 }
                 else//Mail doluysa
                 {
-                    Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                    Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
                     Match match = regex.Match(entryMail.Text);
                     if (match.Success)
                         MusteriKayit();
@@ -124,7 +124,7 @@ namespace LoyaltyApp.Dravonix.Pages
                     musteri.ilkGuncelleme = true;
                     musteri.FirmaId = SystemParameters.FirmaId;
                     SystemParameters.UserInfo.Ismi = musteri.Adi;
-                    SystemParameters.UserInfo.Ismi = musteri.Soyadi;
+                    SystemParameters.UserInfo.Soyismi = musteri.Soyadi;
                     SystemParameters.UserInfo.Phone = musteri.Telefon;
                     SystemParameters.UserInfo.Pass = musteri.Sifre;
                     musteri.GirisKodu = SystemParameters.GirisKodu;
@@ -199,7 +199,7 @@ namespace LoyaltyApp.Dravonix.Pages
                 try
                 {
 
-                    using (var streamWriter = new System.IO.StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new System.IO.StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
@@ -208,7 +208,7 @@ namespace LoyaltyApp.Dravonix.Pages
 
 
 
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
 
                     using (var streamReader = new System.IO.StreamReader(httpResponse.GetResponseStream()))
                     {
@@ -240,12 +240,18 @@ namespace LoyaltyApp.Dravonix.Pages
                         }
                         catch (Exception ex)
                         {
+                            labelHata.Text = "Hata oluştu!.";
+                            labelHata.IsVisible = true;
+                            btnKayit.IsVisible = true;
                         }
                     }
                 }
                 catch (WebException ex)
                 {
-                    string resp = new System.IO.StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
+                    string resp = ex.Response != null ? new System.IO.StreamReader(ex.Response.GetResponseStream()).ReadToEnd() : null;
+                    labelHata.Text = "Hata oluştu!.";
+                    labelHata.IsVisible = true;
+                    btnKayit.IsVisible = true;
                 }
             }
             catch (Exception ex)
@@ -253,7 +259,7 @@ namespace LoyaltyApp.Dravonix.Pages
             }
         }
 
-        public void WebService()
+        public async void WebService()
         {
 
             var values = new MusteriIdIstek();
@@ -274,7 +280,7 @@ namespace LoyaltyApp.Dravonix.Pages
                 httpWebRequest.Method = "POST";
                 try
                 {
-                    using (var streamWriter = new System.IO.StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new System.IO.StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
@@ -283,7 +289,7 @@ namespace LoyaltyApp.Dravonix.Pages
 
 
 
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
 
                     using (var streamReader = new System.IO.StreamReader(httpResponse.GetResponseStream()))
                     {

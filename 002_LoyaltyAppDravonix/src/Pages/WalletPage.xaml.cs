@@ -106,7 +106,7 @@ namespace LoyaltyApp.Dravonix.Pages
             HediyeStack.Children.Clear();
         }
 
-        public void WebService(int musteriId)
+        public async void WebService(int musteriId)
         {
             string apiAdi = "Harcama";
             string methodAdi = "Getir";
@@ -130,13 +130,13 @@ namespace LoyaltyApp.Dravonix.Pages
                 request1.Method = "POST";
                 try
                 {
-                    using (var streamWriter = new StreamWriter(request1.GetRequestStream()))
+                    using (var streamWriter = new StreamWriter(await request1.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(jsonsrvc);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
-                    var httpResponse = (HttpWebResponse)request1.GetResponse();
+                    var httpResponse = (HttpWebResponse)await request1.GetResponseAsync();
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();

@@ -70,6 +70,7 @@ namespace LoyaltyApp.Dravonix.Pages
             GiftView.IsVisible = false;
             KartView.IsVisible = false;
             GrupHarcamaView.IsVisible = true;
+            GrupHarcamaView.Children.Clear();
             GrupHarcamaView.Children.Add(groupSpendingView);
             var hw3 = MLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
             Action<double> callback3 = input => GrupHarcamaView.HeightRequest = input;
@@ -101,10 +102,12 @@ namespace LoyaltyApp.Dravonix.Pages
             // 310, while group spending stays at 0.
             bxAnasayfa.TranslateTo(hw.Request.Width / 4 + 10, 0, 300, Easing.Linear);
             SpendingViewLayout.IsVisible = false;
+            GrupHarcamaView.IsVisible = false;
             GiftView.HeightRequest = 100;
             GiftView.IsVisible = true;
             KartView.IsVisible = false;
             bxAnasayfa.BackgroundColor = Color.FromHex(SystemParameters.GenelRenkKodu);
+            GiftView.Children.Clear();
             GiftView.Children.Add(giftView);
             var hw2 = MLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
             Action<double> callback2 = input => GiftView.HeightRequest = input;
@@ -116,22 +119,24 @@ namespace LoyaltyApp.Dravonix.Pages
             Easing easing2 = Easing.CubicOut;
             GiftView.Animate("invis", callback2, startingHeight2, endingHeight2, rate2, length2, easing2);
         }
-        public void BtnKartlarim_Clicked(object sender, EventArgs e)
+        public async void BtnKartlarim_Clicked(object sender, EventArgs e)
         {
             groupSpendingView.Stoping();
             giftView.Stoping();
             cardView.Stoping();
             spendingView.Stoping();
-            cardView.Starting();
+            await cardView.Starting();
 
             var hw = RLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
             bxAnasayfa.TranslateTo(hw.Request.Width / 4 * 2 + 10, 0, 300, Easing.Linear);
             SpendingViewLayout.IsVisible = false;
+            GrupHarcamaView.IsVisible = false;
             GiftView.IsVisible = false;
             KartView.IsVisible = true;
             
             KartView.HeightRequest = 100;
             bxAnasayfa.BackgroundColor = Color.FromHex(SystemParameters.GenelRenkKodu);
+            KartView.Children.Clear();
             KartView.Children.Add(cardView);
             var hw1 = MLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
             Action<double> callback1 = input => KartView.HeightRequest = input;
@@ -155,12 +160,14 @@ namespace LoyaltyApp.Dravonix.Pages
             var hw = RLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
             bxAnasayfa.TranslateTo(hw.Request.Width / 4* 3+10, 0, 300, Easing.Linear);
             SpendingViewLayout.IsVisible = true;
+            GrupHarcamaView.IsVisible = false;
             GiftView.IsVisible = false;
             KartView.IsVisible = false;
             // The height is reset to 0 here and then jumps to the animation's start value of 100
             // on the first tick.
             SpendingViewLayout.HeightRequest = 0;
             bxAnasayfa.BackgroundColor = Color.FromHex(SystemParameters.GenelRenkKodu);
+            SpendingViewLayout.Children.Clear();
             SpendingViewLayout.Children.Add(spendingView);
             Action<double> callback2 = input => SpendingViewLayout.HeightRequest = input;
             // Unlike the other tabs, History opens from a fixed 100 up to 290, or up to the tab
@@ -177,9 +184,8 @@ namespace LoyaltyApp.Dravonix.Pages
 
 
         /// <summary>
-        /// The wallet totals are fetched synchronously before any tab opens, so the UI thread waits
-        /// for the web call. A viewId of 0, 1 or 2 opens group spending, gifts or cards; any other
-        /// value only loads the totals.
+        /// The wallet totals are fetched without waiting for them, while the tab opens. A viewId
+        /// of 0, 1 or 2 opens group spending, gifts or cards; any other value only loads the totals.
         /// </summary>
         internal async void Starting(int viewId)
         {
@@ -192,8 +198,8 @@ namespace LoyaltyApp.Dravonix.Pages
             {
                 BtnKartlarim_Clicked(null, null);
                 var hw1 = RLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
-                // After the cards tab has set its width-based offset, the indicator is moved again
-                // to a fixed 200.
+                // The indicator moves to a fixed 200 while the cards load; once they are in, the
+                // cards tab moves it to its width-based offset.
                 bxAnasayfa.TranslateTo(200, 0, 300, Easing.Linear);
             }
         }
@@ -211,7 +217,7 @@ namespace LoyaltyApp.Dravonix.Pages
         /// Posts the customer id with service credentials as JSON to the CuzdanBilgileri endpoint
         /// and fills the four total labels from the reply.
         /// </summary>
-        private void WebService(int musteriId)
+        private async void WebService(int musteriId)
         {
             MusteriIdIstek ornek = new MusteriIdIstek();
             ornek.skb = new ServisKullaniciBilgileri();
@@ -231,7 +237,7 @@ namespace LoyaltyApp.Dravonix.Pages
                 try
                 {
                     HttpWebResponse result;
-                    using (var sw = new StreamWriter(webclient.GetRequestStream()))
+                    using (var sw = new StreamWriter(await webclient.GetRequestStreamAsync()))
                     {
                         sw.Write(ornekjson);
                         sw.Flush();
@@ -239,7 +245,7 @@ namespace LoyaltyApp.Dravonix.Pages
                     }
                     // Any network, HTTP or JSON failure is swallowed by the surrounding catches,
                     // and the labels keep their XAML default of "0 BolPuan".
-                    result = (HttpWebResponse)webclient.GetResponse();
+                    result = (HttpWebResponse)await webclient.GetResponseAsync();
                     using (var sr = new StreamReader(result.GetResponseStream()))
                     {
                         var re = sr.ReadToEnd();

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -37,11 +38,10 @@ namespace  LoyaltyApp.Dravonix.Views
         {
             return height;
         }
-        internal void Starting()
+        internal async Task Starting()
         {
-            // The request is synchronous, so this call blocks the caller until the cards are built
-            // or the request fails.
-            this.WebService(SystemParameters.UserInfo.Id);
+            // The returned task ends once the cards are built or the request fails.
+            await this.WebService(SystemParameters.UserInfo.Id);
         }
 
         internal void Stoping()
@@ -59,6 +59,7 @@ namespace  LoyaltyApp.Dravonix.Views
             // Clearing the children lets the next Starting call rebuild the cards instead of
             // appending to old ones.
             MainLayout.Children.Clear();
+            MainLayout.HeightRequest = -1;
         }
 
         /// <summary>
@@ -176,7 +177,7 @@ namespace  LoyaltyApp.Dravonix.Views
         /// Cards are added in the order the service returns them. An empty list shows the no-card
         /// notice instead.
         /// </summary>
-        public void WebService(int musteriId)
+        public async Task WebService(int musteriId)
         {
             MusteriIdIstek values = new MusteriIdIstek();
             values.skb = new ServisKullaniciBilgileri();
@@ -198,16 +199,16 @@ namespace  LoyaltyApp.Dravonix.Views
                 try
                 {
                     // Disposing the writer closes the request stream. It has to be closed before
-                    // GetResponse sends the request.
-                    using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+                    // GetResponseAsync sends the request.
+                    using (StreamWriter streamWriter = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
-                    // GetResponse throws WebException for non-success status codes, and the
+                    // GetResponseAsync throws WebException for non-success status codes, and the
                     // enclosing catch handles it.
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     using (StreamReader streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
@@ -258,10 +259,6 @@ namespace  LoyaltyApp.Dravonix.Views
             }
         }
 
-        /// <summary>
-        /// Everything before the await runs synchronously on the thread that raised the tap,
-        /// including the blocking request and response.
-        /// </summary>
         public async void WebServiceKartKazanim(int musteriId,int kampanyaId,int kartId)
         {
             HediyeKartKazanimIstek values = new HediyeKartKazanimIstek();
@@ -282,13 +279,13 @@ namespace  LoyaltyApp.Dravonix.Views
                 httpWebRequest.Method = "POST";
                 try
                 {
-                    using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (StreamWriter streamWriter = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(json);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     using (StreamReader streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
@@ -338,7 +335,7 @@ namespace  LoyaltyApp.Dravonix.Views
             };
 
             MainLayout.Children.Add(image);
-            // This request stays on MainLayout. Stoping clears the children but does not reset it.
+            // Stoping clears this request with the children.
             MainLayout.HeightRequest = 100;
             MainLayout.Children.Add(label);
         }

@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
@@ -44,11 +45,10 @@ namespace LoyaltyApp.Dravonix.Views
             // yet this is -1, which Forms treats as "no request".
             ImageSlider.WidthRequest = Application.Current.MainPage.Width;
             stackIndicators.WidthRequest = Application.Current.MainPage.Width;
-            // Runs the whole network fetch synchronously on the constructing thread, so the view
-            // is not ready until every request, including each HEAD check, has finished.
+            // Starts the network fetch without waiting for it; the carousel, the dots and the
+            // campaign cards are filled when the requests, including each HEAD check, finish.
             WebService();
-            // Subscribed after WebService has filled the carousel and created the dots, so
-            // position changes reach a populated dot list.
+            // Position changes before the dots exist find an empty dot list.
             ImageSlider.PositionChanged += ImageSlider_PositionSelected;
         }
         /// <summary>
@@ -79,9 +79,8 @@ namespace LoyaltyApp.Dravonix.Views
                 Orientation = StackOrientation.Horizontal,
                 Spacing = 0
             };
-            // Reserves 10 units per dot. The 3-unit right margins are not included, so with 4 dots
-            // the request is 40 while the content is 52 wide.
-            imageView.WidthRequest = adet * 10;
+            // Reserves 13 units per dot: 10 for the image and 3 for its right margin.
+            imageView.WidthRequest = adet * 13;
             for (int i = 0; i < adet; i++)
             {
                 var image = new Image
@@ -104,7 +103,7 @@ namespace LoyaltyApp.Dravonix.Views
         /// Web servis isteğini atar ve atanan slider adedine göre slider'ı oluşturur.
         /// Ayrıca kampanyalar sayfasında gözükmesi için bir düğüm oluşturur.
         /// </summary>
-        public void WebService()
+        public async void WebService()
         {
             var istek = new KampanyaListeleIstek();
             istek.skb = new ServisKullaniciBilgileri();
@@ -122,7 +121,7 @@ namespace LoyaltyApp.Dravonix.Views
                 try
                 {
 
-                    using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+                    using (var streamWriter = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
                         streamWriter.Write(data);
 
@@ -131,7 +130,7 @@ namespace LoyaltyApp.Dravonix.Views
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
@@ -161,8 +160,8 @@ namespace LoyaltyApp.Dravonix.Views
                                     var checkurl = SystemParameters.ImagePathUrl + image.Replace(lastdot, rul3);
                                     // Uses the prefixed variant only if a HEAD request returns
                                     // 200; otherwise it keeps the plain path. This adds one
-                                    // blocking request for each slide.
-                                    if (RemoteFileExists(checkurl))
+                                    // request for each slide.
+                                    if (await RemoteFileExists(checkurl))
                                     {
                                         image = image.Replace(lastdot, rul3);
                                         url2 = SystemParameters.ImagePathUrl + image;
@@ -197,7 +196,7 @@ namespace LoyaltyApp.Dravonix.Views
                                         var lastdot = System.IO.Path.GetFileName(item.Resim);
                                         var rul3 = "4xkampanya_" + lastdot;
                                         var url4 = SystemParameters.ImagePathUrl + item.Resim.Replace(lastdot, rul3);
-                                        if (RemoteFileExists(url4))
+                                        if (await RemoteFileExists(url4))
                                         {
                                             // Overwrites item.Resim on the response object with
                                             // the "4xkampanya_" path once that variant answers
@@ -216,10 +215,9 @@ namespace LoyaltyApp.Dravonix.Views
                                             if (item.ToplamBonus > 0)
                                             {
                                                 // With Deger 100 and ToplamBonus 250 the note says 2
-                                                // can be used; with ToplamBonus 60 it says 40 more
-                                                // points are needed. When ToplamBonus equals Deger,
-                                                // the "needs 0 more" branch is taken.
-                                                if (item.ToplamBonus > item.Deger)
+                                                // can be used, with 100 it says 1; with ToplamBonus
+                                                // 60 it says 40 more points are needed.
+                                                if (item.ToplamBonus >= item.Deger)
                                                 {
                                                     bildirim = "Bu kampanyadan " + Math.Floor(item.ToplamBonus / item.Deger).ToString() + " adet kullanabilirsiniz.";
                                                 }
@@ -357,13 +355,13 @@ namespace LoyaltyApp.Dravonix.Views
         /// Web servis isteğine kampanya geldiğinde resmin slider resmi olup olmadığını kontrol eder.
         /// </summary>
         /// <param name="url"></param>
-        bool RemoteFileExists(string url)
+        async Task<bool> RemoteFileExists(string url)
         {
             try
             {
                 HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
                 request.Method = "HEAD";
-                HttpWebResponse response = request.GetResponse() as HttpWebResponse;
+                HttpWebResponse response = await request.GetResponseAsync() as HttpWebResponse;
                 // StatusCode is read before the response is closed; a closed response can no
                 // longer be read.
                 bool ok = (response.StatusCode == HttpStatusCode.OK);

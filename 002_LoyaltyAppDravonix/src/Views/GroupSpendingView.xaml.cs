@@ -41,6 +41,7 @@ namespace LoyaltyApp.Dravonix.Views
         internal void Stoping()
         {
             MainLayout.Children.Clear();
+            MainLayout.HeightRequest = -1;
         }
 
         /// <summary>

@@ -22,11 +22,11 @@ namespace LoyaltyApp.Dravonix.Views
         public SubeView()
         {
             InitializeComponent ();
-			// The request runs synchronously inside the constructor, so the branch rows are
-			// already in MainLayout when the view is returned.
+			// The request is not waited for: the branch rows are added to MainLayout when the
+			// service answers.
 			WebService();
 		}
-		public void WebService()
+		public async void WebService()
 		{
 			ServisKullaniciBilgileri kullanici = new ServisKullaniciBilgileri();
 			kullanici.KullaniciAdi = "<service-username>";
@@ -42,15 +42,15 @@ namespace LoyaltyApp.Dravonix.Views
 				httpWebRequest.Method = "POST";
 				try
 				{
-					using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+					using (var streamWriter = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
 					{
 						streamWriter.Write(inputJson);
 						streamWriter.Flush();
 						streamWriter.Close();
 					}
-					// GetResponse throws WebException on a non-success status; the catch below
+					// GetResponseAsync throws WebException on a non-success status; the catch below
 					// absorbs it and no rows are added.
-					var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+					var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
 					using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
 					{
 

@@ -108,6 +108,7 @@ namespace LoyaltyApp.Dravonix.Pages.ProfilePopup
                             if (res.Sonuc == Loyalty.Dto.Enums.ServisSonuc.Basarili)
                             {
                                 labelHata.Text = "Şifreniz başarıyla güncellenmiştir";
+                                SystemParameters.UserInfo.Pass = sifre;
                                 labelHata.TextColor = Color.Green;
                             }
 
