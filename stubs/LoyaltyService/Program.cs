@@ -34,11 +34,12 @@ namespace LoyaltyService
             var store = Store = Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
 
             app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "img")), RequestPath = "/img" });
-            app.MapGet("/", async () => { await Task.Delay(store.Gecikme); return "OK"; });
+            // Every answer but the images waits Gecikme ms: a slow network, for the tests.
+            app.Use(async (context, next) => { await Task.Delay(store.Gecikme); await next(); });
+            app.MapGet("/", () => "OK");
 
             void Post<T>(string path, Func<T, object> kural) => app.MapPost(path, async (HttpContext context) =>
             {
-                await Task.Delay(store.Gecikme);
                 var body = await new StreamReader(context.Request.Body).ReadToEndAsync();
                 // Every request names the company; one for another company is refused.
                 var json = JObject.Parse(body);

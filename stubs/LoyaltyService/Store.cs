@@ -52,7 +52,7 @@ namespace LoyaltyService
 
     public class Store
     {
-        /// <summary>How long the service waits before it answers, in ms: a slow network, for the tests.</summary>
+        /// <summary>How long the service waits before it answers, in ms.</summary>
         public int Gecikme;
         public Firma Firma { get; set; }
         public List<string> SliderUrl { get; set; }

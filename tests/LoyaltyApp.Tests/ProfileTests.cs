@@ -1,5 +1,4 @@
 using System.IO;
-using LoyaltyApp.Dravonix;
 using Xunit;
 using static LoyaltyApp.Tests.TestPhone;
 
@@ -26,17 +25,12 @@ namespace LoyaltyApp.Tests
         public void A_profile_the_service_refuses_to_load_or_update_says_so()
         {
             SignIn();
-            SystemParameters.FirmaId = 999;
-            try
+            WhileTheServiceRefuses(() =>
             {
                 Assert.Contains("Hata oluştu!.", Do("tap ic_action_person_pin.png"));
                 Assert.Contains("Hata oluştu!.", Do("tap Tamam", "tap Bilgilerimi Güncelle"));
                 Assert.Empty(Phone.Errors);
-            }
-            finally
-            {
-                SystemParameters.FirmaId = 16;
-            }
+            });
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System.IO;
-using LoyaltyApp.Dravonix;
 using Xunit;
 using static LoyaltyApp.Tests.TestPhone;
 
@@ -36,17 +35,12 @@ namespace LoyaltyApp.Tests
         public void A_registration_the_service_refuses_says_so_and_gives_the_button_back()
         {
             SignIn("5559990013");
-            SystemParameters.FirmaId = 999;
-            try
+            WhileTheServiceRefuses(() =>
             {
                 var screen = Do("type entryIsim Ali", "type entrySoyIsim Demir", "tap chkDogumKontrol", "tap switchKhkkonay", "tap switchSozlesmeonay", "tap Kayıt Ol");
                 Assert.Contains("Hata oluştu!.", screen);
                 Assert.Contains("[Kayıt Ol]", screen);
-            }
-            finally
-            {
-                SystemParameters.FirmaId = 16;
-            }
+            });
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using LoyaltyApp.Dravonix;
 using LoyaltyApp.Dravonix.Pages;
 using Xunit;
 using static LoyaltyApp.Tests.TestPhone;
@@ -34,15 +33,7 @@ namespace LoyaltyApp.Tests
         public void A_saved_account_the_service_refuses_hands_the_splash_over_to_phone_sign_in()
         {
             SignIn();
-            SystemParameters.FirmaId = 999;
-            try
-            {
-                Assert.Contains("== LoginWithPhone ==", Start(keepAccount: true));
-            }
-            finally
-            {
-                SystemParameters.FirmaId = 16;
-            }
+            WhileTheServiceRefuses(() => Assert.Contains("== LoginWithPhone ==", Start(keepAccount: true)));
         }
 
         [Fact]

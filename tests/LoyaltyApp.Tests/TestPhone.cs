@@ -65,6 +65,15 @@ namespace LoyaltyApp.Tests
             return Do("type entryIsim Ali", "type entrySoyIsim Demir", "tap chkDogumKontrol", "tap switchKhkkonay", "tap switchSozlesmeonay", "tap Kayıt Ol", "tap Tamam");
         }
 
+        /// <summary>Runs the steps while the service refuses the app: it answers another company 403.</summary>
+        public static void WhileTheServiceRefuses(Action steps)
+        {
+            var firma = LoyaltyApp.Dravonix.SystemParameters.FirmaId;
+            LoyaltyApp.Dravonix.SystemParameters.FirmaId = 999;
+            try { steps(); }
+            finally { LoyaltyApp.Dravonix.SystemParameters.FirmaId = firma; }
+        }
+
         /// <summary>Scans a receipt on the barcode tab and closes the service's answer.</summary>
         public static string Scan(string barkod) => Do("tap ic_action_barcode.png", "wait 2", "tap Hesaptaki QR Kodu Oku", "scan " + barkod, "tap Tamam");
 

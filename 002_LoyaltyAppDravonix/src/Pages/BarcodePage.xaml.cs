@@ -105,7 +105,7 @@ namespace LoyaltyApp.Dravonix.Pages
         }
         /// <summary>
         /// Sends the request without holding up the timer tick; the QR image and label change when
-        /// the reply comes. Any failure, including a null reply object, leaves the current QR image and label unchanged.
+        /// the reply comes. Any failure, including a null reply object, leaves them unchanged.
         /// </summary>
         public async void WebService()
         {

@@ -91,6 +91,12 @@ namespace LoyaltyApp.Dravonix.Pages
             };
             animationLayout.Children.Add(animationVieww);
             animationVieww.IsVisible = true; animationVieww.Play();
+            void HataGoster(string mesaj)
+            {
+                labelHata.IsVisible = true;
+                labelHata.Text = mesaj;
+                animationLayout.Children.Remove(animationVieww);
+            }
             MusteriGirisIstek values = new MusteriGirisIstek();
             values.ServisKullaniciBilgileri = new Loyalty.Dto.Integration.ServisKullaniciBilgileri();
             values.ServisKullaniciBilgileri.KullaniciAdi = "<service-user>";
@@ -140,18 +146,12 @@ namespace LoyaltyApp.Dravonix.Pages
                                 ScreenFactory.CreateBottomBarCreater(false);
                             }
                             else
-                            {
-                                labelHata.IsVisible = true;
-                                labelHata.Text = musteri == null ? "Hata oluştu!." : "KVKK ve üyelik sözleşmesi onaylanmamış.";
-                                animationLayout.Children.Remove(animationVieww);
-                            }
+                                HataGoster(musteri == null ? "Hata oluştu!." : "KVKK ve üyelik sözleşmesi onaylanmamış.");
                         }
                         catch (Exception ex)
                         {
                             System.Diagnostics.Debug.WriteLine(ex);
-                            labelHata.IsVisible = true;
-                            labelHata.Text = "Hata oluştu!.";
-                            animationLayout.Children.Remove(animationVieww);
+                            HataGoster("Hata oluştu!.");
                         }                  
                     }
                                         
@@ -159,9 +159,7 @@ namespace LoyaltyApp.Dravonix.Pages
                 catch (WebException ex)
                 {
                     string resp = ex.Response != null ? new StreamReader(ex.Response.GetResponseStream()).ReadToEnd() : null;
-                    labelHata.IsVisible = true;
-                    labelHata.Text = "Hata oluştu!.";
-                    animationLayout.Children.Remove(animationVieww);
+                    HataGoster("Hata oluştu!.");
                 }
             }
             catch (Exception ex)
