@@ -66,7 +66,7 @@ namespace LoyaltyApp.Dravonix
                 try
                 {
                     string reading = File.ReadAllText(fileName);
-                    hesapbilgileri = DeserializeAccountDetail.DeserializeObject<LoginObject>(hesapbilgileri, reading);
+                    hesapbilgileri = hesapbilgileri.DeserializeObject(reading);
                 }
                 catch (Exception)
                 {
@@ -118,16 +118,16 @@ namespace LoyaltyApp.Dravonix
                         var result = streamReader.ReadToEnd();
                         try
                         {
-                            var deserialize = Newtonsoft.Json.JsonConvert.DeserializeObject<Loyalty.Dto.Integration.MusteriGirisSonuc>(result);
-                            var musteri = (MusteriDto)deserialize.Musteri;
+                            var sonuc = Newtonsoft.Json.JsonConvert.DeserializeObject<Loyalty.Dto.Integration.MusteriGirisSonuc>(result);
+                            var musteri = sonuc.Musteri;
                             
-                            if (deserialize.Sonuc == Loyalty.Dto.Enums.ServisSonuc.KullaniciGirisHata)
+                            if (sonuc.Sonuc == Loyalty.Dto.Enums.ServisSonuc.KullaniciGirisHata)
                             {
                                 await Navigation.PushAsync(new LoginWithPhone());
                             }
                             else if (musteri != null && musteri.GirisKodu == giriskodu)
                             {
-                                SystemParameters.SetUserInfo(musteri, deserialize.FirmaIsmi,deserialize.BonusIsmi, deserialize.FirmaId, deserialize.FirmaTest);
+                                SystemParameters.SetUserInfo(musteri, sonuc.FirmaIsmi,sonuc.BonusIsmi, sonuc.FirmaId, sonuc.FirmaTest);
                                 ScreenFactory.CreateBottomBarCreater(false);
                             }
                             else

@@ -1,13 +1,20 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using System.Xml;
+using System.Xml.Serialization;
+using Xamarin.Forms;
+
 namespace LoyaltyApp.Dravonix.Objects
 {
     public static class DeserializeAccountDetail
     {
         public static T DeserializeObject<T>(this T toDeserialize, string xmlData)
         {
-            object toDeserialize2 = (object)toDeserialize != null ? toDeserialize : System.Activator.CreateInstance(typeof(T));
-            System.Xml.Serialization.XmlSerializer xmlSerializer = new System.Xml.Serialization.XmlSerializer(((object)toDeserialize2).GetType());
-            using (System.IO.StringReader stringReader = new System.IO.StringReader(xmlData))
-            using (System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(stringReader, new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Prohibit, XmlResolver = null }))
+            object instance = toDeserialize != null ? toDeserialize : Activator.CreateInstance(typeof(T));
+            XmlSerializer xmlSerializer = new XmlSerializer(instance.GetType());
+            using (StringReader stringReader = new StringReader(xmlData))
+            using (XmlReader xmlReader = XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
             {
                 return (T)xmlSerializer.Deserialize(xmlReader);
             }
@@ -18,10 +25,10 @@ namespace LoyaltyApp.Dravonix.Objects
     {
         public static string SerializeObject<T>(this T toSerialize)
         {
-            System.Xml.Serialization.XmlSerializer xmlSerializer = new System.Xml.Serialization.XmlSerializer(toSerialize.GetType());
-            using (System.IO.StringWriter stringWriter = new System.IO.StringWriter())
+            XmlSerializer xmlSerializer = new XmlSerializer(toSerialize.GetType());
+            using (StringWriter stringWriter = new StringWriter())
             {
-                xmlSerializer.Serialize((System.IO.TextWriter)stringWriter, (object)toSerialize);
+                xmlSerializer.Serialize(stringWriter, toSerialize);
                 return stringWriter.ToString();
             }
         }
@@ -32,8 +39,8 @@ namespace LoyaltyApp.Dravonix
 {
     public interface ILodingPageService
     {
-        void InitLoadingPage(Xamarin.Forms.ContentPage loadingIndicatorPage = null);
-        void ShowLoadingPage(Xamarin.Forms.ContentPage contentPage);
+        void InitLoadingPage(ContentPage loadingIndicatorPage = null);
+        void ShowLoadingPage(ContentPage contentPage);
         void HideLoadingPage();
     }
 
@@ -45,6 +52,6 @@ namespace LoyaltyApp.Dravonix
 
     public interface IQrCodeScanningService
     {
-        System.Threading.Tasks.Task<string> ScanAsync();
+        Task<string> ScanAsync();
     }
 }

@@ -99,7 +99,7 @@ namespace LoyaltyApp.Dravonix.Pages
         protected override bool OnBackButtonPressed()
         {
             var firstpage = new BottomBarCreater(BottomBarCreater.SelectedPage.Home, false);
-            firstpage.Change((int)BottomBarCreater.SelectedPage.Home);
+            firstpage.Change(BottomBarCreater.SelectedPage.Home);
             base.OnBackButtonPressed();
             return true;
         }

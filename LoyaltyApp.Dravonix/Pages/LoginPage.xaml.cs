@@ -179,7 +179,7 @@ namespace LoyaltyApp.Dravonix.Pages
             LoginObject loginObject = new LoginObject
             { id = entryId.Text, password = entryPass.Text,girisKodu = guid.ToString() };
 
-            File.WriteAllText(fullPath, SerializeAccountDetail.SerializeObject<LoginObject>(loginObject));
+            File.WriteAllText(fullPath, loginObject.SerializeObject());
         }
     }
 }

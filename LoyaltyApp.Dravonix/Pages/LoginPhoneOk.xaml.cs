@@ -252,7 +252,7 @@ namespace LoyaltyApp.Dravonix.Pages
             loginObject.password = sifre;
             loginObject.girisKodu = guid;
 
-            string serializeLoginObject = SerializeAccountDetail.SerializeObject<LoginObject>(loginObject);
+            string serializeLoginObject = loginObject.SerializeObject();
 
             File.WriteAllText(path, serializeLoginObject);
         }

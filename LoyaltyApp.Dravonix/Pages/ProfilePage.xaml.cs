@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using LoyaltyApp.Dravonix.ViewModels.CustomControls;
 
 //Bu profil sayfası firma ayarlarına göre if durumlarında verilerini değiştirmektedir.
 
@@ -318,8 +319,8 @@ namespace LoyaltyApp.Dravonix.Pages
 
         protected override bool OnBackButtonPressed()
         {
-            BottomBarCreater bottomBarCreater = new BottomBarCreater(0,false);
-            bottomBarCreater.Change(0);
+            BottomBarCreater bottomBarCreater = new BottomBarCreater(FirstView.Ana_Sayfa, false);
+            bottomBarCreater.Change(BottomBarCreater.SelectedPage.Home);
             base.OnBackButtonPressed();
             return true;
         }

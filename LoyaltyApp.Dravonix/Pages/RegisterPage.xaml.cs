@@ -321,7 +321,7 @@ namespace LoyaltyApp.Dravonix.Pages
             account.id = telefon;
             account.password = sifre;
             account.girisKodu = guid;
-            var loginString = SerializeAccountDetail.SerializeObject(account);
+            var loginString = account.SerializeObject();
             System.IO.File.WriteAllText(path, loginString);
         }
 

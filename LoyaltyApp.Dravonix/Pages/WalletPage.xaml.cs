@@ -14,6 +14,7 @@ using CarouselView.FormsPlugin.Abstractions;
 using Xam.Plugin.TabView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using LoyaltyApp.Dravonix.ViewModels.CustomControls;
 
 namespace LoyaltyApp.Dravonix.Pages
 {
@@ -250,13 +251,13 @@ namespace LoyaltyApp.Dravonix.Pages
 
         protected override bool OnBackButtonPressed()
         {
-            BottomBarCreater bar = new BottomBarCreater(0, false);
+            BottomBarCreater bar = new BottomBarCreater(FirstView.Ana_Sayfa, false);
             int count = SystemParameters.History.Count();
             int SonGezilen = SystemParameters.History[count - 1];
             if(SonGezilen > 0)
                 bar.Change(SonGezilen);
             else
-                bar.Change(0);
+                bar.Change(BottomBarCreater.SelectedPage.Home);
             base.OnBackButtonPressed();
             return true;
         }

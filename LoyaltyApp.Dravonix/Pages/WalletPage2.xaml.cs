@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using LoyaltyApp.Dravonix.Views;
 using Loyalty.Dto.Integration;
 using Newtonsoft.Json;
+using LoyaltyApp.Dravonix.ViewModels.CustomControls;
 
 namespace LoyaltyApp.Dravonix.Pages
 {
@@ -35,10 +36,10 @@ namespace LoyaltyApp.Dravonix.Pages
         }
         protected override bool OnBackButtonPressed()
         {
-            // Going back switches the bottom bar to tab 0. Returning true marks the press as
+            // Going back switches the bottom bar to the home tab. Returning true marks the press as
             // handled, so the platform does not also pop or close the page.
-            BottomBarCreater sorgu = new BottomBarCreater(0, false);
-            sorgu.Change(0);
+            BottomBarCreater bottomBarCreater = new BottomBarCreater(FirstView.Ana_Sayfa, false);
+            bottomBarCreater.Change(BottomBarCreater.SelectedPage.Home);
             base.OnBackButtonPressed();
             return true;
         }

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LoyaltyApp.Dravonix.Views;
+using LoyaltyApp.Dravonix.ViewModels.CustomControls;
 
 namespace LoyaltyApp.Dravonix.Popup
 {
@@ -35,7 +36,7 @@ namespace LoyaltyApp.Dravonix.Popup
             // Keeps the spinner visible for half a second before the tab switch.
             await Task.Delay(500);
             DependencyService.Get<ILodingPageService>().HideLoadingPage();
-            BottomBarCreater bottombar = new BottomBarCreater(0, false);
+            BottomBarCreater bottombar = new BottomBarCreater(FirstView.Ana_Sayfa, false);
             // Index 1 selects the second tab of the bottom navigation.
             bottombar.Change(1);
         }

@@ -8,6 +8,7 @@ using System.IO;
 using System.Net;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using LoyaltyApp.Dravonix.ViewModels.CustomControls;
 
 namespace LoyaltyApp.Dravonix.Views
 {
@@ -173,7 +174,7 @@ namespace LoyaltyApp.Dravonix.Views
             {
                 Command = new Command(() =>
                 {
-                    BottomBarCreater showPage = new BottomBarCreater(0, false);
+                    BottomBarCreater showPage = new BottomBarCreater(FirstView.Ana_Sayfa, false);
                     showPage.Change(1);
                 })
             });
