@@ -44,7 +44,7 @@ namespace LoyaltyApp.Dravonix
         }
 
 
-        public async void IlkUyelikHediyePopupAsync(String strIlkUyelik)
+        public async void IlkUyelikHediyePopupAsync(string strIlkUyelik)
         {
              await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new MessagePopup("Size avantajlar sunan Lumora üyeliğine hoşgeldiniz. İlk üyelik hediyenizi CÜZDANIM bölümünden görebilirsiniz.", "Tamam", true, true));
         }
@@ -88,30 +88,30 @@ namespace LoyaltyApp.Dravonix
             KullaniciBilgileri.KullaniciAdi = "SERVICE_USERNAME";
             KullaniciBilgileri.Sifresi = "SERVICE_PASSWORD";
             KullaniciBilgileri.FirmaBilgi = SystemParameters.FirmaId;
-            var KullaniciBilgileriJson = JsonConvert.SerializeObject(KullaniciBilgileri);
-            string Url = SystemParameters.BaseUrl + "/Kampanya/IlkUyelikListele";
+            var json = JsonConvert.SerializeObject(KullaniciBilgileri);
+            string URL = SystemParameters.BaseUrl + "/Kampanya/IlkUyelikListele";
             try
             {
-                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(Url);
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(URL);
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Method = "POST";
                 HttpWebResponse httpResponse;
                 using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
                 {
-                    streamWriter.Write(KullaniciBilgileriJson);
+                    streamWriter.Write(json);
                     streamWriter.Flush();
                     streamWriter.Close();
                 }
 
                 httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-                using (var respouns = new StreamReader(httpResponse.GetResponseStream()))
+                using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                 {
-                    var Yeni_response = respouns.ReadToEnd();
+                    var result = streamReader.ReadToEnd();
                     // A body of "null" deserializes to null, and the next line then throws; the
                     // catch below turns that into the empty result.
-                    KampanyaKampanyaDetaySonuc _KampanyaKampanyaDetaySonuc = JsonConvert.DeserializeObject<KampanyaKampanyaDetaySonuc>(Yeni_response);
-                    SonucKampanya.Kampanya = _KampanyaKampanyaDetaySonuc.Kampanya;
-                    SonucKampanya.KampanyaDetay = _KampanyaKampanyaDetaySonuc.KampanyaDetay;
+                    KampanyaKampanyaDetaySonuc sonuc = JsonConvert.DeserializeObject<KampanyaKampanyaDetaySonuc>(result);
+                    SonucKampanya.Kampanya = sonuc.Kampanya;
+                    SonucKampanya.KampanyaDetay = sonuc.KampanyaDetay;
                 }
             }
             catch (Exception)
@@ -136,10 +136,10 @@ namespace LoyaltyApp.Dravonix
 
         private void BtnSubeler_Clicked(object sender, EventArgs e)
         {
-            double Menu = Application.Current.MainPage.Width;
+            double width = Application.Current.MainPage.Width;
             // The indicator is half the page wide (Factor 0.4998 in XAML), so moving it by Width /
             // 2 places it under the second half, where the branches button sits.
-            bxAnasayfa.TranslateTo(Menu / 2, 0, 300, Easing.Linear);
+            bxAnasayfa.TranslateTo(width / 2, 0, 300, Easing.Linear);
             AnasayfaView.IsVisible = false;
             SubelerView.IsVisible = true;
           
@@ -147,10 +147,10 @@ namespace LoyaltyApp.Dravonix
 
         private void BtnMenu_Clicked(object sender, EventArgs e)
         {
-            double Menu = Application.Current.MainPage.Width;
+            double width = Application.Current.MainPage.Width;
             // Moves the indicator to two thirds of the width, e.g. 360 wide gives 240. Both views
             // are hidden, so no content shows under it.
-            bxAnasayfa.TranslateTo(Menu / 3 * 2, 0, 300, Easing.Linear);
+            bxAnasayfa.TranslateTo(width / 3 * 2, 0, 300, Easing.Linear);
             AnasayfaView.IsVisible = false;
             SubelerView.IsVisible = false;
         }

@@ -34,12 +34,12 @@ namespace LoyaltyApp.Dravonix.Pages
             DependencyService.Get<ILodingPageService>().ShowLoadingPage(new LoadingSpinnerPage());
             await Task.Delay(1500);
             DependencyService.Get<ILodingPageService>().HideLoadingPage();
-            // H is the same list as SystemParameters.History, so RemoveAt below also changes H.
-            // sayac keeps the count from before the removal.
-            List<int> H = SystemParameters.History;
-            var sayac = H.Count();
+            // history is the same list as SystemParameters.History, so RemoveAt below also changes
+            // it. sayac keeps the count from before the removal.
+            List<int> history = SystemParameters.History;
+            var sayac = history.Count();
             // With more than three entries, the one at index 1 is dropped and index 0 is kept.
-            if (H.Count() > 3)
+            if (history.Count() > 3)
             {
                 SystemParameters.History.RemoveAt(1);
             }
@@ -48,22 +48,22 @@ namespace LoyaltyApp.Dravonix.Pages
             if (sayac < 2)
                 SystemParameters.History.Add(1);
 
-            else if (H.LastOrDefault() != 1 && H[H.Count() - 1] != 1)
+            else if (history.LastOrDefault() != 1 && history[history.Count() - 1] != 1)
                 SystemParameters.History.Add(1);
             TimerActive = true;
             WebService();
-            // iss is the cycle length in seconds. saniye is the time left in milliseconds and
-            // drops by 100 each tick, so 60000 takes 600 ticks, about 60 s.
-            int iss = 60;
-            int saniye = (iss * 1000);
+            // yenilemeSuresi is the cycle length in seconds. kalanMilisaniye is the time left in
+            // milliseconds and drops by 100 each tick, so 60000 takes 600 ticks, about 60 s.
+            int yenilemeSuresi = 60;
+            int kalanMilisaniye = yenilemeSuresi * 1000;
             Device.StartTimer(TimeSpan.FromMilliseconds(100), () =>
             {
                 if (!TimerActive)
                 {
                     return false;
                 }
-                var ms = (saniye % 1000);
-                var s = (saniye / 1000);
+                var ms = kalanMilisaniye % 1000;
+                var s = kalanMilisaniye / 1000;
                 // Only on whole seconds (60000, 59000, ... 1000) does the label show the seconds
                 // left.
                 if (ms == 0)
@@ -71,19 +71,19 @@ namespace LoyaltyApp.Dravonix.Pages
                     labelSure.Text = s.ToString() + " saniye";
                 }
                 // At 600 ms left, the label switches to the renewing text for the last few ticks.
-                if (saniye == 600)
+                if (kalanMilisaniye == 600)
                 {
                     labelSure.Text = "yenileniyor...";
                 }
-                // Since saniye moves in steps of 100, this fires at 100. It refetches, resets to
-                // 60000, and the decrement below makes the next tick start at 59900.
-                if (saniye < 200)
+                // Since kalanMilisaniye moves in steps of 100, this fires at 100. It refetches,
+                // resets to 60000, and the decrement below makes the next tick start at 59900.
+                if (kalanMilisaniye < 200)
                 {
                     WebService();
-                    saniye = (iss * 1000);
-                    labelSure.Text = iss.ToString() + " saniye";
+                    kalanMilisaniye = yenilemeSuresi * 1000;
+                    labelSure.Text = yenilemeSuresi.ToString() + " saniye";
                 }
-                saniye -= 100;
+                kalanMilisaniye -= 100;
                 // Returning false here stops the timer if StopBarcoding ran during this tick.
                 return TimerActive;
             });

@@ -55,12 +55,12 @@ namespace LoyaltyApp.Dravonix.Pages
                 if (!TimerActive) //Ticker false yapıldığında bu kontrol işe yarıyor.
                     return false;
 
-                var x = TotalMiliSecond % 1000; //Saniye kontrolü.
-                var z = TotalMiliSecond / 1000;
+                var miliSecond = TotalMiliSecond % 1000; //Saniye kontrolü.
+                var second = TotalMiliSecond / 1000;
 
-                if (x == 0)
+                if (miliSecond == 0)
                 {
-                    labelSure.Text = z.ToString() + " saniye bekleyip tekrar isteyebilirsiniz.";
+                    labelSure.Text = second.ToString() + " saniye bekleyip tekrar isteyebilirsiniz.";
                     labelSure.TextColor = Color.Gray;
                 }
 
@@ -137,7 +137,7 @@ namespace LoyaltyApp.Dravonix.Pages
                             int Id = sonuc.musteriDto.Id;
                             await Task.Delay(10);
                             // The new page, with its own countdown, takes this one's place.
-                            Navigation.InsertPageBefore(new LoginPhoneOk(telefonNumarasi, Id, guid.ToString()), this);
+                            Navigation.InsertPageBefore(new LoginPhoneOk(telefonNumarasi, Id, guid), this);
                             await Navigation.PopAsync();
                         }
                         catch (Exception e)

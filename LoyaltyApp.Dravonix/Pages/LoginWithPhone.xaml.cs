@@ -19,9 +19,8 @@ namespace LoyaltyApp.Dravonix.Pages
     public partial class LoginWithPhone : ContentPage
     {
         private int numberLen = 10;
-        private String PhoneNumber = "";
-        private String telefonNu = "";
-        private String bildirimId;
+        private string telefonNu = "";
+        private string bildirimId;
         /// <summary>
         /// One Guid per page instance is reused as the login code on every send and passed to the
         /// confirmation page.
@@ -39,27 +38,26 @@ namespace LoyaltyApp.Dravonix.Pages
             BoxVieww.BackgroundColor = Color.FromHex(SystemParameters.GenelRenkKodu);
             PhoneNumberUtil phoneUtil = PhoneNumberUtil.GetInstance();
             var supportedCallingCodes = phoneUtil.GetSupportedCallingCodes();
-            List<int> myList = new List<int>();
-            myList = supportedCallingCodes.ToList();
-            myList.Sort();
+            List<int> callingCodes = supportedCallingCodes.ToList();
+            callingCodes.Sort();
             // "+90" is added ahead of the sorted list so it is index 0 and the default; it is also
             // added again in its sorted place, and both entries map to the same region through
             // countries.
             picker.Items.Add("+90");
-            foreach (int item in myList)
+            foreach (int item in callingCodes)
             {
                 var country = phoneUtil.GetRegionCodeForCountryCode(item);
                 // Dictionary.Add throws on a repeated key, which holds only because each supported
                 // calling code appears once in the list.
-                countries.Add("+" + item.ToString(), country.ToString());
+                countries.Add("+" + item.ToString(), country);
                 picker.Items.Add("+" + item.ToString());
             }
             picker.SelectedIndexChanged += Picker_SelectedIndexChanged;
             // The handler is attached before this assignment, so setting index 0 runs it and
             // applies the first mask; the flag is then set again below.
             picker.SelectedIndex = 0;
-            var item1 = picker.Items[picker.SelectedIndex];
-            var uri = SystemParameters.BaseUrl + "/img/flags/" + countries[item1].ToString() + ".png";
+            var selectedItem = picker.Items[picker.SelectedIndex];
+            var uri = SystemParameters.BaseUrl + "/img/flags/" + countries[selectedItem] + ".png";
             flagImg.Source = uri;
             LoginButton.BackgroundColor = Color.FromHex(SystemParameters.GenelRenkKodu);
         }
@@ -91,19 +89,18 @@ namespace LoyaltyApp.Dravonix.Pages
             if (picker.SelectedIndex == -1)
             {
                 picker.SelectedIndex = 0;
-                var item1 = picker.Items[picker.SelectedIndex];
-                var uri = SystemParameters.BaseUrl + "/img/flags/" + countries[item1].ToString() + ".png";
+                var selectedItem = picker.Items[picker.SelectedIndex];
+                var uri = SystemParameters.BaseUrl + "/img/flags/" + countries[selectedItem] + ".png";
                 flagImg.Source = uri;
             }
             else
             {
                 PhoneNumberUtil phoneUtil = PhoneNumberUtil.GetInstance();
-                PhoneNumber phone = new PhoneNumber();
                 var selectItem = picker.Items[picker.SelectedIndex];
                 // The example number for the picked region supplies both the mask shape and its
                 // digit count; a non-geographic code (region "001") takes its own example.
-                phone = phoneUtil.GetExampleNumber(countries[selectItem]) ?? phoneUtil.GetExampleNumberForNonGeoEntity(int.Parse(selectItem.Substring(1)));
-                var uri = SystemParameters.BaseUrl + "/img/flags/" + countries[selectItem].ToString() + ".png";
+                PhoneNumber phone = phoneUtil.GetExampleNumber(countries[selectItem]) ?? phoneUtil.GetExampleNumberForNonGeoEntity(int.Parse(selectItem.Substring(1)));
+                var uri = SystemParameters.BaseUrl + "/img/flags/" + countries[selectItem] + ".png";
                 flagImg.Source = uri;
                 string number = phone.NationalNumber.ToString();
                 phone = phoneUtil.Parse(selectItem + number, countries[selectItem]);
@@ -192,7 +189,7 @@ namespace LoyaltyApp.Dravonix.Pages
             {
                 // Spaces from the mask are stripped; other mask characters stay in the number
                 // sent.
-                telefonNu = (PhoneNumberLabel.Text).Replace(" ", "");
+                telefonNu = PhoneNumberLabel.Text.Replace(" ", "");
                 await Task.Delay(10);
                 SmsWebServiceAsync(telefonNu, bildirimId);
             }

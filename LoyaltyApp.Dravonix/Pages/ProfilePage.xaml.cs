@@ -94,14 +94,14 @@ namespace LoyaltyApp.Dravonix.Pages
 
         public async void WebService()
         {
-            Loyalty.Dto.Integration.MusteriIdIstek servisKullaniciBilgileri = new Loyalty.Dto.Integration.MusteriIdIstek();
-            servisKullaniciBilgileri.skb = new Loyalty.Dto.Integration.ServisKullaniciBilgileri();
-            servisKullaniciBilgileri.skb.KullaniciAdi = "SERVICE_USERNAME";
-            servisKullaniciBilgileri.skb.Sifresi = "SERVICE_PASSWORD";
-            servisKullaniciBilgileri.skb.FirmaBilgi = SystemParameters.FirmaId;
-            servisKullaniciBilgileri.musteriId = SystemParameters.UserInfo.Id;
+            Loyalty.Dto.Integration.MusteriIdIstek values = new Loyalty.Dto.Integration.MusteriIdIstek();
+            values.skb = new Loyalty.Dto.Integration.ServisKullaniciBilgileri();
+            values.skb.KullaniciAdi = "SERVICE_USERNAME";
+            values.skb.Sifresi = "SERVICE_PASSWORD";
+            values.skb.FirmaBilgi = SystemParameters.FirmaId;
+            values.musteriId = SystemParameters.UserInfo.Id;
 
-            string jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(servisKullaniciBilgileri);
+            string jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(values);
             string URL = SystemParameters.BaseUrl + "/MusteriGetir";
 
             try
@@ -124,14 +124,14 @@ namespace LoyaltyApp.Dravonix.Pages
                         var result = streamReader.ReadToEnd();
                         try
                         {
-                            Loyalty.Dto.Objects.MusteriDto musteriSonuc = Newtonsoft.Json.JsonConvert.DeserializeObject<Loyalty.Dto.Objects.MusteriDto>(result);
+                            Loyalty.Dto.Objects.MusteriDto musteri = Newtonsoft.Json.JsonConvert.DeserializeObject<Loyalty.Dto.Objects.MusteriDto>(result);
 
-                            entryIsim.Text = musteriSonuc.Adi;
-                            entrySoyIsim.Text = musteriSonuc.Soyadi;
-                            entryTel.Text = musteriSonuc.Telefon;
+                            entryIsim.Text = musteri.Adi;
+                            entrySoyIsim.Text = musteri.Soyadi;
+                            entryTel.Text = musteri.Telefon;
                             entryTel.IsEnabled = false;
-                            entryMail.Text = musteriSonuc.Mail?.Trim();
-                            dateDogumTarihi.Date = new DateTime(musteriSonuc.DogumTarihi.Year, musteriSonuc.DogumTarihi.Month, musteriSonuc.DogumTarihi.Day);
+                            entryMail.Text = musteri.Mail?.Trim();
+                            dateDogumTarihi.Date = new DateTime(musteri.DogumTarihi.Year, musteri.DogumTarihi.Month, musteri.DogumTarihi.Day);
                             CinsiyetRadio.IsEnabled = false;
                             checkstack.IsVisible = false;
 
@@ -153,22 +153,22 @@ namespace LoyaltyApp.Dravonix.Pages
                                 dateDogumTarihi.IsEnabled = false;
                             }
 
-                            if (musteriSonuc.Cinsiyet == "Erkek")
+                            if (musteri.Cinsiyet == "Erkek")
                             {
                                 CinsiyetRadio.SelectedIndex = 0;
                             }
 
-                            else if (musteriSonuc.Cinsiyet == "Kadın")
+                            else if (musteri.Cinsiyet == "Kadın")
                             {
                                 CinsiyetRadio.SelectedIndex = 1;
                             }
 
-                            if (musteriSonuc.MobilBildirim)
+                            if (musteri.MobilBildirim)
                                 switchBildirimOnay.IsToggled = true;
                             else
                                 switchBildirimOnay.IsToggled = false;
 
-                            if (musteriSonuc.SmsBildirim)
+                            if (musteri.SmsBildirim)
                                 switchSmsOnay.IsToggled = true;
                             else
                                 switchSmsOnay.IsToggled = false;

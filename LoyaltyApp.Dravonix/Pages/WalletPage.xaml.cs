@@ -88,16 +88,16 @@ namespace LoyaltyApp.Dravonix.Pages
             await Task.Delay(1500);
             DependencyService.Get<ILodingPageService>().HideLoadingPage();
             WebService(SystemParameters.UserInfo.Id);
-            List<int> NowList = SystemParameters.History;
-            int i = NowList.Count();
-            if (NowList.Count() > 3)
+            List<int> history = SystemParameters.History;
+            int sayac = history.Count();
+            if (history.Count() > 3)
             {
                 SystemParameters.History.RemoveAt(1);
             }
-            if (i < 2)
+            if (sayac < 2)
                 SystemParameters.History.Add(2);
             else if (SystemParameters.History.LastOrDefault() != 2 &&
-               NowList[NowList.Count() - 2] != 2)
+               history[history.Count() - 2] != 2)
                 SystemParameters.History.Add(2);
         }
 
@@ -111,7 +111,7 @@ namespace LoyaltyApp.Dravonix.Pages
         {
             string apiAdi = "Harcama";
             string methodAdi = "Getir";
-            HarcamaIstek hi = new HarcamaIstek
+            HarcamaIstek values = new HarcamaIstek
             {
                 skb = new ServisKullaniciBilgileri
                 {
@@ -121,45 +121,44 @@ namespace LoyaltyApp.Dravonix.Pages
                 },
                 musteriId = musteriId
             };
-            string jsonsrvc;
-            jsonsrvc = JsonConvert.SerializeObject(hi);
-            string postData = SystemParameters.BaseUrl + "/" + apiAdi + "/" + methodAdi;
+            string json = JsonConvert.SerializeObject(values);
+            string URL = SystemParameters.BaseUrl + "/" + apiAdi + "/" + methodAdi;
             try
             {
-                HttpWebRequest request1 = (HttpWebRequest)WebRequest.Create(postData);
-                request1.ContentType = "application/json";
-                request1.Method = "POST";
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(URL);
+                httpWebRequest.ContentType = "application/json";
+                httpWebRequest.Method = "POST";
                 try
                 {
-                    using (var streamWriter = new StreamWriter(await request1.GetRequestStreamAsync()))
+                    using (var streamWriter = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
-                        streamWriter.Write(jsonsrvc);
+                        streamWriter.Write(json);
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
-                    var httpResponse = (HttpWebResponse)await request1.GetResponseAsync();
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
 
                         try
                         {
-                            HarcamaSonuc srs = JsonConvert.DeserializeObject<HarcamaSonuc>(result);
-                            List<HarcamaDto> ld = srs.Harcama;
-                            if(ld.Count > 0)
+                            HarcamaSonuc sonuc = JsonConvert.DeserializeObject<HarcamaSonuc>(result);
+                            List<HarcamaDto> harcamalar = sonuc.Harcama;
+                            if(harcamalar.Count > 0)
                             {
-                                int Veri = 0;
-                                foreach (HarcamaDto rd in ld)
+                                int sayac = 0;
+                                foreach (HarcamaDto harcama in harcamalar)
                                 {
-                                    int id = rd.Id;
-                                    double kazanilanbonus = rd.KazanilanBonus;
-                                    double kullanilanbonus = rd.KullanilanBonus;
-                                    string subeadi = rd.SubeAdi;
-                                    string tarih = rd.Tarih.ToString();
-                                    string adisyonNo = rd.AdisyonNo;
-                                    string toplam = rd.ToplamTutar.ToString();
-                                    Veri++;
-                                    if (Veri < 5)
+                                    int id = harcama.Id;
+                                    double kazanilanbonus = harcama.KazanilanBonus;
+                                    double kullanilanbonus = harcama.KullanilanBonus;
+                                    string subeadi = harcama.SubeAdi;
+                                    string tarih = harcama.Tarih.ToString();
+                                    string adisyonNo = harcama.AdisyonNo;
+                                    string toplam = harcama.ToplamTutar.ToString();
+                                    sayac++;
+                                    if (sayac < 5)
                                         tip1(id, kazanilanbonus, kullanilanbonus, subeadi, tarih, adisyonNo, toplam);
                                 }
                             }

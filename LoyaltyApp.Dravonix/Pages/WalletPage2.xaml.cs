@@ -63,7 +63,6 @@ namespace LoyaltyApp.Dravonix.Pages
             cardView.Stoping();
             groupSpendingView.Starting();
 
-            var hw = RLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
             bxAnasayfa.TranslateTo(0, 0, 300, Easing.Linear);
             bxAnasayfa.BackgroundColor = Color.FromHex(SystemParameters.GenelRenkKodu);
             SpendingViewLayout.IsVisible = false;
@@ -73,7 +72,7 @@ namespace LoyaltyApp.Dravonix.Pages
             GrupHarcamaView.IsVisible = true;
             GrupHarcamaView.Children.Clear();
             GrupHarcamaView.Children.Add(groupSpendingView);
-            var hw3 = MLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
+            var hw3 = MLayout.GetSizeRequest(double.PositiveInfinity, double.PositiveInfinity);
             Action<double> callback3 = input => GrupHarcamaView.HeightRequest = input;
             double startingHeight3 = 0;
             double endingHeight3 = groupSpendingView.Height();
@@ -97,7 +96,7 @@ namespace LoyaltyApp.Dravonix.Pages
             cardView.Stoping();
             giftView.Starting();
 
-            var hw = RLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
+            var hw = RLayout.GetSizeRequest(double.PositiveInfinity, double.PositiveInfinity);
             // The indicator sits at a quarter of the tab strip's requested width per tab index,
             // plus 10. For example, a width of 400 puts Gifts at 110, Cards at 210 and History at
             // 310, while group spending stays at 0.
@@ -110,7 +109,7 @@ namespace LoyaltyApp.Dravonix.Pages
             bxAnasayfa.BackgroundColor = Color.FromHex(SystemParameters.GenelRenkKodu);
             GiftView.Children.Clear();
             GiftView.Children.Add(giftView);
-            var hw2 = MLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
+            var hw2 = MLayout.GetSizeRequest(double.PositiveInfinity, double.PositiveInfinity);
             Action<double> callback2 = input => GiftView.HeightRequest = input;
             double startingHeight2 = 0;
             double endingHeight2 = giftView.Height();
@@ -128,7 +127,7 @@ namespace LoyaltyApp.Dravonix.Pages
             spendingView.Stoping();
             await cardView.Starting();
 
-            var hw = RLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
+            var hw = RLayout.GetSizeRequest(double.PositiveInfinity, double.PositiveInfinity);
             bxAnasayfa.TranslateTo(hw.Request.Width / 4 * 2 + 10, 0, 300, Easing.Linear);
             SpendingViewLayout.IsVisible = false;
             GrupHarcamaView.IsVisible = false;
@@ -139,7 +138,7 @@ namespace LoyaltyApp.Dravonix.Pages
             bxAnasayfa.BackgroundColor = Color.FromHex(SystemParameters.GenelRenkKodu);
             KartView.Children.Clear();
             KartView.Children.Add(cardView);
-            var hw1 = MLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
+            var hw1 = MLayout.GetSizeRequest(double.PositiveInfinity, double.PositiveInfinity);
             Action<double> callback1 = input => KartView.HeightRequest = input;
             double startingHeight1 = 0;
             double endingHeight1 = cardView.Height();
@@ -158,7 +157,7 @@ namespace LoyaltyApp.Dravonix.Pages
             cardView.Stoping();
             spendingView.Starting();
 
-            var hw = RLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
+            var hw = RLayout.GetSizeRequest(double.PositiveInfinity, double.PositiveInfinity);
             bxAnasayfa.TranslateTo(hw.Request.Width / 4* 3+10, 0, 300, Easing.Linear);
             SpendingViewLayout.IsVisible = true;
             GrupHarcamaView.IsVisible = false;
@@ -198,7 +197,6 @@ namespace LoyaltyApp.Dravonix.Pages
             else if (viewId == 2)
             {
                 BtnKartlarim_Clicked(null, null);
-                var hw1 = RLayout.GetSizeRequest(Double.PositiveInfinity, double.PositiveInfinity);
                 // The indicator moves to a fixed 200 while the cards load; once they are in, the
                 // cards tab moves it to its width-based offset.
                 bxAnasayfa.TranslateTo(200, 0, 300, Easing.Linear);
@@ -220,39 +218,38 @@ namespace LoyaltyApp.Dravonix.Pages
         /// </summary>
         private async void WebService(int musteriId)
         {
-            MusteriIdIstek ornek = new MusteriIdIstek();
-            ornek.skb = new ServisKullaniciBilgileri();
-            ornek.skb.KullaniciAdi = "SERVICE_USERNAME";
-            ornek.skb.Sifresi = "SERVICE_PASSWORD";
-            ornek.skb.FirmaBilgi = SystemParameters.FirmaId;
-            ornek.musteriId = musteriId;
+            MusteriIdIstek values = new MusteriIdIstek();
+            values.skb = new ServisKullaniciBilgileri();
+            values.skb.KullaniciAdi = "SERVICE_USERNAME";
+            values.skb.Sifresi = "SERVICE_PASSWORD";
+            values.skb.FirmaBilgi = SystemParameters.FirmaId;
+            values.musteriId = musteriId;
             
-            var ornekjson = JsonConvert.SerializeObject(ornek);
+            var json = JsonConvert.SerializeObject(values);
             var url = SystemParameters.BaseUrl + "/CuzdanBilgileri";
 
             try
             {
-                HttpWebRequest webclient = (HttpWebRequest)WebRequest.Create(url);
-                webclient.ContentType = "application/json";
-                webclient.Method = "POST";
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
+                httpWebRequest.ContentType = "application/json";
+                httpWebRequest.Method = "POST";
                 try
                 {
-                    HttpWebResponse result;
-                    using (var sw = new StreamWriter(await webclient.GetRequestStreamAsync()))
+                    using (var sw = new StreamWriter(await httpWebRequest.GetRequestStreamAsync()))
                     {
-                        sw.Write(ornekjson);
+                        sw.Write(json);
                         sw.Flush();
                         sw.Close();
                     }
                     // Any network, HTTP or JSON failure is swallowed by the surrounding catches,
                     // and the labels keep their XAML default of "0 BolPuan".
-                    result = (HttpWebResponse)await webclient.GetResponseAsync();
-                    using (var sr = new StreamReader(result.GetResponseStream()))
+                    var httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
+                    using (var sr = new StreamReader(httpResponse.GetResponseStream()))
                     {
-                        var re = sr.ReadToEnd();
+                        var result = sr.ReadToEnd();
                         try
                         {
-                            ToplamBilgileriSonuc toplamBilgiler = JsonConvert.DeserializeObject<ToplamBilgileriSonuc>(re);
+                            ToplamBilgileriSonuc toplamBilgiler = JsonConvert.DeserializeObject<ToplamBilgileriSonuc>(result);
 
                             // A reply that deserialises to null leaves the labels as they were.
                             if (toplamBilgiler != null)

@@ -33,11 +33,11 @@ namespace LoyaltyApp.Dravonix.Views
 			kullanici.Sifresi = "<service-password>";
 			kullanici.FirmaBilgi = SystemParameters.FirmaId;
 
-			String inputJson = JsonConvert.SerializeObject(kullanici);
-			String url = SystemParameters.BaseUrl + "/Sube/Getir";
+			string inputJson = JsonConvert.SerializeObject(kullanici);
+			string url = SystemParameters.BaseUrl + "/Sube/Getir";
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)System.Net.WebRequest.Create(url);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 				httpWebRequest.ContentType = "application/json";
 				httpWebRequest.Method = "POST";
 				try
@@ -65,9 +65,9 @@ namespace LoyaltyApp.Dravonix.Views
 								// Rows are added in the order the service returns them. An
 								// exception in any row ends this loop, so that branch and every
 								// later one are left out.
-								foreach (SubeDto a in subeDtos)
+								foreach (SubeDto sube in subeDtos)
 								{
-									SatirOlustur(a.Id, a.Adi, a.Adresi, a.Telefon, a.Koordinat);
+									SatirOlustur(sube.Id, sube.Adi, sube.Adresi, sube.Telefon, sube.Koordinat);
 								}
 							}
 						}
@@ -83,7 +83,7 @@ namespace LoyaltyApp.Dravonix.Views
 			}
 			catch (Exception e) { }
 		}
-		public void SatirOlustur(int id, String adi, String adresi, String telefon, String koordinat)
+		public void SatirOlustur(int id, string adi, string adresi, string telefon, string koordinat)
 		{
 			Frame frame = new Frame
 			{
@@ -117,28 +117,25 @@ namespace LoyaltyApp.Dravonix.Views
 			// branch.
 			tapGestureRecognizer.Tapped += (sender, e) =>
 			{
-				String num = telefon;
-				var task = CrossMessaging.Current.PhoneDialer;
-				task.MakePhoneCall(num);
+				CrossMessaging.Current.PhoneDialer.MakePhoneCall(telefon);
 			};
-			String[] subStr;
 			// koordinat must hold at least seven '#'-separated fields. With fewer,
 			// IndexOutOfRangeException is thrown; with null, NullReferenceException. Extra fields
 			// are ignored.
-			subStr = koordinat.Split('#');
+			string[] subStr = koordinat.Split('#');
 			string firmaAdi = subStr[0];
 			string sokak = subStr[1];
 			string il = subStr[2];
-			string code1 = subStr[3];
+			string ilce = subStr[3];
 			string postaKodu = subStr[4];
-			string code2 = subStr[5];
-			string code3 = subStr[6];
+			string ulke = subStr[5];
+			string ulkeKodu = subStr[6];
 			image.GestureRecognizers.Add(tapGestureRecognizer);
 			animationViewget.OnClick += async (sender, e) =>
 			{
 				// The first field is passed as the name and also prefixed to the street, so
 				// "X#Main St#..." becomes "X Main St".
-				var success = await CrossExternalMaps.Current.NavigateTo(firmaAdi,firmaAdi+" "+sokak,il, code1, postaKodu, code2, code3);
+				var success = await CrossExternalMaps.Current.NavigateTo(firmaAdi,firmaAdi+" "+sokak,il, ilce, postaKodu, ulke, ulkeKodu);
 			};
 			Label label =new Label {
 				FontSize=20,
