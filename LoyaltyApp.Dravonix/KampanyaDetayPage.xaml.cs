@@ -58,7 +58,7 @@ namespace LoyaltyApp.Dravonix
 
             try
             {
-                var httpWebRequest = (HttpWebRequest)WebRequest.Create(URL); ;
+                var httpWebRequest = (HttpWebRequest)WebRequest.Create(URL);
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Method = "POST";
                 try { 
@@ -263,7 +263,7 @@ namespace LoyaltyApp.Dravonix
 
             try
             {
-                var httpWebRequest = (HttpWebRequest)WebRequest.Create(URL); ;
+                var httpWebRequest = (HttpWebRequest)WebRequest.Create(URL);
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Method = "POST";
                 try
@@ -282,10 +282,9 @@ namespace LoyaltyApp.Dravonix
                         {
                           
                             var gonderilenSonuc = JsonConvert.DeserializeObject<HediyeKartSonuc>(result);
-                            var HediyeKartlari = gonderilenSonuc;
                             // Both a new card and an existing card lead to the same place. A short
                             // spinner is shown, then the app switches to bottom tab 2.
-                            if (HediyeKartlari.servisSonuc== ServisSonuc.Basarili)
+                            if (gonderilenSonuc.servisSonuc== ServisSonuc.Basarili)
                             {                                
                                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingSpinnerPage());
                                 DependencyService.Get<ILodingPageService>().ShowLoadingPage(new LoadingSpinnerPage());
@@ -295,7 +294,7 @@ namespace LoyaltyApp.Dravonix
                                 BottomBarCreater bottombar = new BottomBarCreater(2,false);
                                 bottombar.Change(2);
                             }
-                            else if (HediyeKartlari.servisSonuc == ServisSonuc.OlaganKayit)
+                            else if (gonderilenSonuc.servisSonuc == ServisSonuc.OlaganKayit)
                             {
                                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingSpinnerPage());
                                 DependencyService.Get<ILodingPageService>().ShowLoadingPage(new LoadingSpinnerPage());
@@ -347,7 +346,7 @@ namespace LoyaltyApp.Dravonix
 
             try
             {
-                var httpWebRequest = (HttpWebRequest)WebRequest.Create(URL); ;
+                var httpWebRequest = (HttpWebRequest)WebRequest.Create(URL);
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Method = "POST";
                 try
@@ -365,12 +364,11 @@ namespace LoyaltyApp.Dravonix
                         try
                         {
                             var gonderilenSonuc = JsonConvert.DeserializeObject<HediyeKartSonuc>(result);
-                            var HediyeKartlari = gonderilenSonuc;
-                            if (HediyeKartlari.servisSonuc == ServisSonuc.Basarili)
+                            if (gonderilenSonuc.servisSonuc == ServisSonuc.Basarili)
                             {
                                 contain = false;                                
                             }
-                            else if (HediyeKartlari.servisSonuc == ServisSonuc.OlaganKayit) contain = true;
+                            else if (gonderilenSonuc.servisSonuc == ServisSonuc.OlaganKayit) contain = true;
                             else
                                 contain = false;                            
                         }

@@ -78,7 +78,7 @@ namespace LoyaltyApp.Dravonix
         }
         public async void OnPanUpdatedAsync(object sender, PanUpdatedEventArgs e)
         {
-            if (((VisualElement)Content).Scale == 1) return;
+            if (Content.Scale == 1) return;
             switch (e.StatusType)
             {
                 case GestureStatus.Running:

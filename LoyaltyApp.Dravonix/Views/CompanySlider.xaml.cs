@@ -136,38 +136,37 @@ namespace LoyaltyApp.Dravonix.Views
                         var result = streamReader.ReadToEnd();
                         try
                         {
-                            var Response = JsonConvert.DeserializeObject<KampanyaListeleSonuc>(result);
-                            var kampanyaList = Response.Kampanyalar;
+                            var sonuc = JsonConvert.DeserializeObject<KampanyaListeleSonuc>(result);
+                            var kampanyaList = sonuc.Kampanyalar;
                             // SliderUrl is a '#'-separated list of relative paths. Empty segments,
                             // for example from a trailing '#', are skipped below, so
                             // "a.jpg#b.jpg#" gives two slides. A null SliderUrl throws here and is
                             // swallowed by the catch below, which leaves the carousel and the
                             // campaign list empty.
-                            var imagess = Response.SliderUrl.Split('#');
-                            for (int i = 0; i < imagess.Count(); i++)
+                            var sliderUrls = sonuc.SliderUrl.Split('#');
+                            for (int i = 0; i < sliderUrls.Count(); i++)
                             {
-                                var imagessClass = new ImagesClass();
-                                var image = imagess[i];
+                                var imagesClass = new ImagesClass();
+                                var image = sliderUrls[i];
                                 if (!string.IsNullOrEmpty(image))
                                 {
-                                    var url2 = SystemParameters.ImagePathUrl + image;
-                                    // Despite the name, this is the file name. For "img/x.jpg" the
-                                    // candidate path becomes "img/2xslider_x.jpg". Replace changes
-                                    // every occurrence of the name in the path, not only the last
-                                    // segment.
-                                    var lastdot = System.IO.Path.GetFileName(image);
-                                    var rul3 = "2xslider_" + lastdot;
-                                    var checkurl = SystemParameters.ImagePathUrl + image.Replace(lastdot, rul3);
+                                    var imageUrl = SystemParameters.ImagePathUrl + image;
+                                    // For "img/x.jpg" the candidate path becomes
+                                    // "img/2xslider_x.jpg". Replace changes every occurrence of
+                                    // the name in the path, not only the last segment.
+                                    var dosyaAdi = System.IO.Path.GetFileName(image);
+                                    var yeniDosyaAdi = "2xslider_" + dosyaAdi;
+                                    var checkurl = SystemParameters.ImagePathUrl + image.Replace(dosyaAdi, yeniDosyaAdi);
                                     // Uses the prefixed variant only if a HEAD request returns
                                     // 200; otherwise it keeps the plain path. This adds one
                                     // request for each slide.
                                     if (await RemoteFileExists(checkurl))
                                     {
-                                        image = image.Replace(lastdot, rul3);
-                                        url2 = SystemParameters.ImagePathUrl + image;
+                                        image = image.Replace(dosyaAdi, yeniDosyaAdi);
+                                        imageUrl = SystemParameters.ImagePathUrl + image;
                                     }
-                                    imagessClass.ImageUrl = url2;
-                                    Images.Add(imagessClass);
+                                    imagesClass.ImageUrl = imageUrl;
+                                    Images.Add(imagesClass);
                                 }
                             }
                             // The ObservableCollection is assigned only after it is filled, and
@@ -178,7 +177,7 @@ namespace LoyaltyApp.Dravonix.Views
                             // Appends to the shared SystemParameters.MenuUrls without clearing it,
                             // so each construction adds the entries again. Empty segments are kept
                             // here, unlike the slider paths above.
-                            var menuUrls = Response.MenuUrl.Split('#');
+                            var menuUrls = sonuc.MenuUrl.Split('#');
                             for (int i = 0; i < menuUrls.Count(); i++)
                             {
                                 SystemParameters.MenuUrls.Add(menuUrls[i]);
@@ -193,15 +192,15 @@ namespace LoyaltyApp.Dravonix.Views
                                         // A null image leaves resim empty, so the card shows its
                                         // error or loading placeholder.
                                         resim = SystemParameters.ImagePathUrl + item.Resim;
-                                        var lastdot = System.IO.Path.GetFileName(item.Resim);
-                                        var rul3 = "4xkampanya_" + lastdot;
-                                        var url4 = SystemParameters.ImagePathUrl + item.Resim.Replace(lastdot, rul3);
-                                        if (await RemoteFileExists(url4))
+                                        var dosyaAdi = System.IO.Path.GetFileName(item.Resim);
+                                        var yeniDosyaAdi = "4xkampanya_" + dosyaAdi;
+                                        var checkurl = SystemParameters.ImagePathUrl + item.Resim.Replace(dosyaAdi, yeniDosyaAdi);
+                                        if (await RemoteFileExists(checkurl))
                                         {
                                             // Overwrites item.Resim on the response object with
                                             // the "4xkampanya_" path once that variant answers
                                             // HEAD with 200.
-                                            item.Resim = item.Resim.Replace(lastdot, rul3);
+                                            item.Resim = item.Resim.Replace(dosyaAdi, yeniDosyaAdi);
                                             resim = SystemParameters.ImagePathUrl + item.Resim;
                                         }
                                     }
@@ -312,10 +311,10 @@ namespace LoyaltyApp.Dravonix.Views
                 StackLayout stackLayout3 = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand };
                 StackLayout stackLayout4 = new StackLayout { Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.StartAndExpand, Padding = new Thickness(5), VerticalOptions = LayoutOptions.FillAndExpand };
                 CachedImage cachedImage2 = new CachedImage { Source = "pronoti.png", WidthRequest = 30, HeightRequest = 30, HorizontalOptions = LayoutOptions.EndAndExpand, ErrorPlaceholder = "errorplaceholder.png", LoadingPlaceholder = "placeholder.png" };
-                var label12 = new Label { Text = title, FontSize = 18, FontAttributes = FontAttributes.Bold, TextColor = Color.Black };
-                var label2222 = new Label { Text = bildirim, FontSize = 14, MaxLines = 3, LineBreakMode = LineBreakMode.TailTruncation };
-                stackLayout4.Children.Add(label12);
-                stackLayout4.Children.Add(label2222);
+                var bildirimBaslik = new Label { Text = title, FontSize = 18, FontAttributes = FontAttributes.Bold, TextColor = Color.Black };
+                var bildirimLabel = new Label { Text = bildirim, FontSize = 14, MaxLines = 3, LineBreakMode = LineBreakMode.TailTruncation };
+                stackLayout4.Children.Add(bildirimBaslik);
+                stackLayout4.Children.Add(bildirimLabel);
 
                 stackLayout3.Children.Add(cachedImage2);
                 stackLayout3.Children.Add(stackLayout4);

@@ -58,7 +58,7 @@ namespace LoyaltyApp.Dravonix.Views
             musteri.skb.FirmaBilgi = SystemParameters.FirmaId;
             musteri.musteriId = musteriId;
             string json = JsonConvert.SerializeObject(musteri);
-            var url = "" + SystemParameters.BaseUrl + "/HarcamaGrup/Getir";
+            var url = SystemParameters.BaseUrl + "/HarcamaGrup/Getir";
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);

@@ -98,7 +98,7 @@ namespace LoyaltyApp.Dravonix.Pages.ProfilePopup
 
                         try
                         {
-                            MusteriGirisSonuc res = (MusteriGirisSonuc)JsonConvert.DeserializeObject<MusteriGirisSonuc>(result);
+                            MusteriGirisSonuc res = JsonConvert.DeserializeObject<MusteriGirisSonuc>(result);
                             MusteriDto musteri = res.Musteri;
                             if(res.Sonuc == Loyalty.Dto.Enums.ServisSonuc.Hata)
                             {
