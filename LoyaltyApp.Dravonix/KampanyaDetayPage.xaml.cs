@@ -151,7 +151,7 @@ namespace LoyaltyApp.Dravonix
 
                                 // This stays empty for campaign types not matched below, so the
                                 // terms label ends up empty for them.
-                                var text2 = "";
+                                var sartlar = "";
                               
                                 //kampanya tipi hediyekart ise
                                 if (kampanya.KampanyaTipi == KampanyaTipi.Kart)
@@ -185,11 +185,11 @@ namespace LoyaltyApp.Dravonix
                                 {
                                     if (!string.IsNullOrEmpty(kampanya.KampanyaDetayIcerik))
                                     {
-                                        text2 = kampanya.KampanyaDetayIcerik;
+                                        sartlar = kampanya.KampanyaDetayIcerik;
                                     }
                                     else
                                     {
-                                        text2 = "";
+                                        sartlar = "";
                                         kosulframe.IsVisible = false;
                                     }                                   
                                 }
@@ -198,11 +198,11 @@ namespace LoyaltyApp.Dravonix
                                 {
                                     if (!string.IsNullOrEmpty(kampanya.KampanyaDetayIcerik))
                                     {
-                                        text2 =  kampanya.KampanyaDetayIcerik;
+                                        sartlar =  kampanya.KampanyaDetayIcerik;
                                     }
                                     else
                                     {
-                                        text2 = "";
+                                        sartlar = "";
                                         kosulframe.IsVisible = false;
                                     }
                                 }
@@ -210,20 +210,18 @@ namespace LoyaltyApp.Dravonix
                                 {
                                     if (!string.IsNullOrEmpty(kampanya.KampanyaDetayIcerik))
                                     {
-                                        text2 = kampanya.KampanyaDetayIcerik;
+                                        sartlar = kampanya.KampanyaDetayIcerik;
                                     }
                                     else
                                     {
-                                        text2 = "";
+                                        sartlar = "";
                                         kosulframe.IsVisible = false;
                                     }
                                 }
 
                                 // Turns each "\n" into the platform line break so the terms keep
                                 // their lines on every device.
-                                var text3 = text2.Replace("\n", Environment.NewLine);
-
-                                KampanyaSartlari.Text = text3;
+                                KampanyaSartlari.Text = sartlar.Replace("\n", Environment.NewLine);
                             }
 
                         }

@@ -73,7 +73,7 @@ namespace  LoyaltyApp.Dravonix.Views
             
             // Converting to double avoids integer division: value 3 and maks 8 give 0.375, not 0.
             // A maks of zero gives infinity, or NaN when value is also zero.
-            double result = (Convert.ToDouble(value) / maks);
+            double result = Convert.ToDouble(value) / maks;
 
             // Only an exact match counts as complete. A value above maks takes the else branch and
             // shows, for example, "9/8".
@@ -81,7 +81,7 @@ namespace  LoyaltyApp.Dravonix.Views
             {
                 Label label = new Label()
                 {
-                    Text=("KULLAN"),
+                    Text="KULLAN",
                     
                     WidthRequest = 120,
                     HeightRequest = 120,
@@ -122,7 +122,7 @@ namespace  LoyaltyApp.Dravonix.Views
             {
                 Label label = new Label()
                 {
-                    Text = (value).ToString() + "/"+ (maks).ToString(),
+                    Text = value.ToString() + "/"+ maks.ToString(),
 
                     WidthRequest = 120,
                     HeightRequest = 120,
